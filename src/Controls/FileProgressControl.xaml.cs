@@ -1,0 +1,171 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Controls;
+
+namespace RalleVan.Controls
+{
+    public partial class FileProgressControl : UserControl, INotifyPropertyChanged
+    {
+        /// <summary>
+        /// Each public property below stores its field and then raises PropertyChanged under its
+        /// own name. It raises even when the new value equals the old one, so bindings refresh on
+        /// every assignment.
+        /// </summary>
+        private String fileName ;
+        private UInt64 fileSize ;
+        private String sizeInfo ;
+        private String secondFileName ;
+        private String filePath ;
+        private Boolean bDoProgress1 ;
+        private Boolean bShowOperation1 ;
+        private Boolean bShowSecondFilename1 ;
+        private Boolean bShowSize1 ;
+        private Int32 currentProgress ;
+        private bool isTransferring ;
+        private readonly BackgroundWorker bw;
+        private System.Uri operationImage ;
+        private System.Uri thumbnailImage ;
+        private bool bIsLocal = false ;
+
+        public FileProgressControl()
+        {
+            this.InitializeComponent();
+        }
+
+        public String FileName 
+        {
+           get { return fileName;}
+           set {fileName = value;  NotifyPropertyChanged(() => FileName);}
+        }
+        public UInt64 FileSize
+        {
+            get { return fileSize; }
+            set { fileSize = value; NotifyPropertyChanged(() => FileSize); }
+        }
+        public String SizeInfo 
+        {
+            get { return sizeInfo; }
+            set { sizeInfo = value; NotifyPropertyChanged(() => SizeInfo); }
+        }
+        public String SecondFileName
+        {
+            get { return secondFileName; }
+            set { secondFileName = value; NotifyPropertyChanged(() => SecondFileName); }
+        }
+        public String FilePath
+        {
+            get { return filePath; }
+            set { filePath = value; NotifyPropertyChanged(() => FilePath); }
+        }
+
+        public Boolean bDoProgress
+        {
+            get { return bDoProgress1; }
+            set { bDoProgress1 = value; NotifyPropertyChanged(() => bDoProgress); }
+        }
+        public Boolean bShowOperation
+        {
+            get { return bShowOperation1; }
+            set { bShowOperation1 = value; NotifyPropertyChanged(() => bShowOperation); }
+        }
+        public Boolean bShowSecondFilename
+        {
+            get { return bShowSecondFilename1; }
+            set { bShowSecondFilename1 = value; NotifyPropertyChanged(() => bShowSecondFilename); }
+        }
+        public Boolean bShowSize
+        {
+            get { return bShowSize1; }
+            set { bShowSize1 = value; NotifyPropertyChanged(() => bShowSize); }
+        }
+        public Int32 CurrentProgress
+        {
+            get { return currentProgress; }
+            set { currentProgress = value; NotifyPropertyChanged(() => CurrentProgress); }
+        }
+        public System.Uri OperationImage
+        {
+            get { return operationImage; }
+            set { operationImage = value; NotifyPropertyChanged(() => OperationImage); }
+        }
+        public System.Uri ThumbnailImage
+        {
+            get { return thumbnailImage; }
+            set { thumbnailImage = value; NotifyPropertyChanged(() => ThumbnailImage); }
+        }
+        public Boolean IsLocal
+        {
+            get { return bIsLocal; }
+            set { bIsLocal = value; NotifyPropertyChanged(() => IsLocal); }
+        }
+        
+        public bool IsTransferring
+        {
+            get
+            {
+                bool current = isTransferring;
+                if (!this.isTransferring && current)
+                {
+                    isTransferring = true;
+                    this.OnStartTransfer();
+                }
+                if (isTransferring && !current)
+                {
+                    isTransferring = false;
+                    this.OnCancelTransfer();
+                }
+                return current;
+            }
+            set
+            {
+                isTransferring = value;
+            }
+        }
+        private void OnStartTransfer()
+        {
+            bw.RunWorkerAsync();
+        }
+
+        private void OnCancelTransfer()
+        {
+            bw.CancelAsync();
+        }
+
+        /// <summary>
+        /// Takes the property as a lambda such as () =&gt; FileName, so the raised name follows the
+        /// property through renames instead of living in a string literal.
+        /// </summary>
+        public void NotifyPropertyChanged<TProperty>(System.Linq.Expressions.Expression<Func<TProperty>> property)
+        {
+            var lambda = (System.Linq.Expressions.LambdaExpression)property;
+            System.Linq.Expressions.MemberExpression memberExpression;
+
+            // A conversion node wraps the member access when the lambda's result type differs from
+            // the property type, for example when TProperty is given as object for a value-typed
+            // property. In that case the member sits in the conversion's operand.
+            if (lambda.Body is System.Linq.Expressions.UnaryExpression)
+            {
+                var unaryExpression = (System.Linq.Expressions.UnaryExpression)lambda.Body;
+                memberExpression = (System.Linq.Expressions.MemberExpression)unaryExpression.Operand;
+            }
+            else
+            {
+                // Any body that is not a plain member access, such as a method call or a constant,
+                // throws InvalidCastException here.
+                memberExpression = (System.Linq.Expressions.MemberExpression)lambda.Body;
+            }
+
+            OnPropertyChanged(memberExpression.Member.Name);
+        }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged(string propertyName)
+        {
+            // Copying the delegate first keeps the null check and the call on the same instance,
+            // even if the last handler is removed in between from another thread.
+            var handler = this.PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

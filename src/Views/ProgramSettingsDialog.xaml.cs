@@ -1,0 +1,86 @@
+using System;
+using System.Windows;
+using Catel.IoC;
+using Catel.Messaging;
+using MahApps.Metro.Controls;
+
+namespace RalleVan.Views
+{
+    /// <summary>
+    /// Interaction logic for ProgramSettingsDialog.xaml.
+    /// </summary>
+    public partial class ProgramSettingsDialog : MetroWindow
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ProgramSettingsDialog" /> class.
+        /// </summary>
+        public ProgramSettingsDialog()
+        {
+            // required to initialize visual components
+            InitializeComponent();
+
+            // Unregister before Register keeps one subscription per instance to
+            // "ProgramSettingsComplete".
+            var serviceLocator = ServiceLocator.Default;
+            var messageMediator = serviceLocator.ResolveType<IMessageMediator>();
+            messageMediator.Unregister<int>(this, OnComplete, "ProgramSettingsComplete");
+            messageMediator.Register<int>(this, OnComplete, "ProgramSettingsComplete");
+        }
+
+        /// <summary>
+        ///  This routine is called when the Complete flag gets set to true.
+        ///  This is the AFTER the code in the dialog viewmodel has been called.
+        ///  We need to check the result flag from the viewmodel and pass it on to
+        ///  the dialog.
+        ///  
+        ///  If the viewmodel throws an exception.  We need to cancel the dialog
+        ///  so it doesn't close.  We need to catch the dialogexception that gets thrown
+        ///  in thie case.
+        /// </summary>
+        /// <param name="completeCode"></param>
+        private void OnComplete(int completeCode)
+        {
+            // check to see if it has already been set.  
+            if (DialogResult == true)
+            {
+                // When the result is already true, the message is ignored and the window is not
+                // closed here.
+                return;
+            }
+ 
+            // Setting DialogResult on a modal window closes it, and ShowDialog returns true.
+            DialogResult = true;
+        }
+
+        /// <summary>
+        /// Position the dialog properly on activation.
+        /// </summary>
+        /// <param name="e"></param>
+        protected override void OnActivated(EventArgs e)
+        {
+            // position
+            if (Owner != null)
+            {
+                // The constructor sets no Owner, so positioning happens only if the caller assigns
+                // one.
+                if (Owner.WindowState == WindowState.Maximized)
+                {
+                    this.Left = 0;
+                    // 300 is taken as this dialog's height. A 900-high owner gives Top = (900 -
+                    // 300) / 2 = 300.
+                    this.Top = (Owner.Height - 300) / 2;
+                    this.Width = Owner.Width;
+                }
+                else
+                {
+                    // The band is inset one pixel on each side of the restored owner window.
+                    this.Left = Owner.Left + 1;
+                    this.Top = Owner.Top + ((Owner.Height - 300) / 2);
+                    this.Width = Owner.Width - 2;
+                }
+            }
+
+            base.OnActivated(e);
+        }
+    }
+}
