@@ -9,13 +9,16 @@ namespace DalviFen
     /// exactly; renaming is harmless but changing a number breaks the mapping.
     /// </summary>
     [Guid("09B3A6F8-7734-4C30-B77C-AF89C990EDC7")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.FileTransferStatus")]
     public enum FileTransferStatus
     {
         /// <summary>
         ///The transfer was successful for the given file
         ///</summary>
         Success = 0x00000000,
+        /// <summary>
+        /// Same code as Success, the name the thumbnail transfers compare with.
+        /// </summary>
+        eFileTransferResult_Ok = 0x00000000,
         /// <summary>
         ///The file was not found
         ///</summary>
@@ -128,7 +131,6 @@ namespace DalviFen
     /// parameter order must stay as declared for callbacks to arrive.
     /// </summary>
     [Guid("2553684A-866C-4270-90F6-13A6C6D20B42")]
-    [TypeIdentifier]
     [ComImport]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface DElretraConnectionEvents
@@ -147,7 +149,6 @@ namespace DalviFen
     /// Numbering starts at 1, so a zero value is not a named member and should be treated as unset.
     /// </summary>
     [Guid("895D9A7E-C096-422E-BE4B-5A1AFF2959D2")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.AuthenticationType")]
     public enum AuthenticationType
     {
         BasicAuthentication = 1,
@@ -159,7 +160,6 @@ namespace DalviFen
     /// keep their numbers.
     /// </summary>
     [Guid("108D2D1C-B0F7-4331-BB9E-9EDBBFA94CD2")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.CallbackReturn")]
     public enum CallbackReturn
     {
         /// <summary>
@@ -184,7 +184,6 @@ namespace DalviFen
     /// example, is 2 + 32 = 34.
     /// </summary>
     [Guid("9F9A98D1-1897-43E5-8AB0-1D1C39F0C550")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.Capabilities")]
     public enum Capabilities
     {
         /// <summary>
@@ -236,7 +235,6 @@ namespace DalviFen
     /// Conflict resolution flags
     ///</summary>
     [Guid("0CD795C3-7043-49B8-81DB-34F2C1D95C33")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.ConflictResolution")]
     public enum ConflictResolution
     {
         /// <summary>
@@ -273,7 +271,6 @@ namespace DalviFen
     ///Synchronization direction
     ///</summary>
     [Guid("3A4BD543-4B6A-4C86-8EF9-CB2B44E4AF02")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.SyncDirection")]
     public enum SyncDirection
     {
         /// <summary>
@@ -288,6 +285,16 @@ namespace DalviFen
         ///Remote system is considered the 'master'
         ///</summary>
         eSyncRemoteToLocal = 2,
+        /// <summary>
+        /// Other names of 0, 1 and 2: copy from left is local to remote, copy from right is
+        /// remote to local.
+        /// </summary>
+        eSyncBidirectional = 0,
+        eSyncCopyFromLeft = 1,
+        eSyncCopyFromRight = 2,
+        eSyncDirectionBidirectional = 0,
+        eSyncDirectionRightOnly = 1,
+        eSyncDirectionLeftOnly = 2,
         /// <summary>
         ///Disabled
         ///</summary>
@@ -304,7 +311,6 @@ namespace DalviFen
     }
     //     Flags used to control synchronization behavior (bitwise OR if needed)
     [Guid("17A33D1B-676B-40AC-B19F-740F6AEFA453")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.SyncAdvanced")]
     public enum SyncAdvanced
     {
         /// <summary>
@@ -333,10 +339,13 @@ namespace DalviFen
         /// Reevaluate conflicts
         ///</summary>
         eSyncReEvaluateConflicts =  256,
+        /// <summary>
+        /// Defer saving the job's attributes
+        ///</summary>
+        eSyncDeferSaveAttributes = 512,
     }
 
     [Guid("E6FA65B4-FBB4-4A11-BEA1-5670B371CBFB")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.UserValidationReturn")]
     public enum UserValidationReturn
     {
         /// <summary>
@@ -353,7 +362,6 @@ namespace DalviFen
     /// be renumbered or reordered.
     /// </summary>
     [Guid("687B111E-AB9B-4CD0-BE4F-34C15A64E1FB")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.UltrasyncProgress")]
     public enum UltrasyncProgress
     {
         SendingRequest = 0,
@@ -380,7 +388,6 @@ namespace DalviFen
     }
 
     [Guid("22693AB2-9827-41EE-8BEF-171E0E4166C0")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.ConnectProgress")]
     public enum ConnectProgress
     {
         /// <summary>
@@ -401,7 +408,15 @@ namespace DalviFen
         /// Shares the value 9 with Disconnected, so converting 9 to text or a switch on the value
         /// cannot tell the two names apart; it marks the highest valid stage.
         /// </summary>
-        ConnectProgressLast = 9
+        ConnectProgressLast = 9,
+        /// <summary>
+        /// Ready to connect (Intel STC session). Outside 0 to 9.
+        /// </summary>
+        Ready = 10,
+        /// <summary>
+        /// No progress reported yet. Outside 0 to 9.
+        /// </summary>
+        cpNone = -1
     }
 
     /// <summary>
@@ -409,7 +424,6 @@ namespace DalviFen
     /// combined.
     /// </summary>
     [Guid("6301ED84-64D7-4CC7-A913-A4EEEDFF4E32")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.FileTransferType")]
     public enum FileTransferType
     {
         /// <summary>
@@ -442,7 +456,6 @@ namespace DalviFen
     /// Single-bit values meant to be ORed; DirectoriesOnly | ExcludeHidden is 0x01 + 0x40 = 0x41.
     /// </summary>
     [Guid("A00508D2-8865-4FE6-B528-F1191E230455")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.ListFlags")]
     public enum ListFlags
     {
         DirectoriesOnly = 0x00000001,
@@ -452,15 +465,27 @@ namespace DalviFen
         SaveResultsOnCancel = 0x00000010,
         ExcludeReadOnly = 0x00000020,
         ExcludeHidden = 0x00000040,
-        ExcludeSystem = 0x00000080
+        ExcludeSystem = 0x00000080,
+        FilesOnly = 0x00000100,
+        DirectoriesRecursive = 0x00000200,
+        DirectoriesDepthFirst = 0x00000400
+    }
+
+    /// <summary>
+    /// Flags of a FileTransferListEntry (thumbnailFlags).
+    /// </summary>
+    public enum FileTransferFlags
+    {
+        /// <summary>
+        /// Get a PNG thumbnail of the remote image instead of the file itself.
+        /// </summary>
+        eGetThumb = 0x00000001
     }
 
     /// <summary>
     /// Managed event view of the dispatch sink: subscribing to ProgressReport here hooks the
     /// handler to the engine's DElretraConnectionEvents callbacks.
     /// </summary>
-    [ComImport]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.DElretraConnectionEvents_Event")]
     [ComEventInterface(typeof(DElretraConnectionEvents), typeof(DElretraConnectionEvents))]
     public interface DElretraConnectionEvents_Event
     {
@@ -477,7 +502,6 @@ namespace DalviFen
     /// Signature must match DElretraConnectionEvents.ProgressReport exactly, same types in the same
     /// order, for the event glue to bind.
     /// </summary>
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.DElretraConnectionEvents_ProgressReportEventHandler")]
     public delegate void DElretraConnectionEvents_ProgressReportEventHandler([In]int connectionID, [In]ConnectProgress progress);
 
     /// <summary>
@@ -485,7 +509,6 @@ namespace DalviFen
     /// sequential 0 to 6 codes.
     /// </summary>
     [Guid("D3768499-3907-420E-BEF6-43A934142BC7")]
-    [TypeIdentifier("6aa23ee3-f53a-4a66-b2bf-0d00d018e08c", "DalviFen.ConnectionType")]
     public enum ConnectionType
     {
         /// <summary>

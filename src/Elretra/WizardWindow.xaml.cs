@@ -1384,8 +1384,10 @@ namespace RalleVan.Elretra
                     {
                         String title = Localization.LanguageDictionary.Current.Translate<string>("0", "Text");
                         String msg = String.Format(Localization.LanguageDictionary.Current.Translate<string>("86", "Text"), remoteName);
-                        // Show balloon in taskbar
-                        MyNotifyIcon.ShowBalloonTip(title, msg, MyNotifyIcon.Icon);
+                        // Show balloon in taskbar. The icon is a property of the window's thread,
+                        // so the balloon is shown from there.
+                        Dispatcher.BeginInvoke(new Action(() =>
+                            MyNotifyIcon.ShowNotification(title, msg, H.NotifyIcon.Core.NotificationIcon.None, MyNotifyIcon.Icon.Handle)));
                         // A repeated id keeps its existing entry, so preview and error paths
                         // already stored for it survive.
                         if (!incomingConnections.ContainsKey(id))

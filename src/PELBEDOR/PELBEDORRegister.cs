@@ -198,14 +198,14 @@ namespace RalleVan.PELBEDOR
 			request.ContentType = "application/x-www-form-urlencoded";
 			// Set the ContentLength property of the WebRequest.
 			request.ContentLength = postdata.Length;
-			//Get the request stream.
-			using (Stream dataStream = request.GetRequestStream())
-			{
-				dataStream.Write(postdata, 0, postdata.Length);
-			}
-			//again trap for a URI exception or a 400
+			//trap for a URI exception or a 400
 			try
 			{
+				//Get the request stream.
+				using (Stream requestStream = request.GetRequestStream())
+				{
+					requestStream.Write(postdata, 0, postdata.Length);
+				}
 				//Get the response.
 				HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 

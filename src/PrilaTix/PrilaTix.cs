@@ -9,7 +9,6 @@ namespace PrilaTix
     /// code.
     /// </summary>
     [Guid("72C0FF7D-F9C6-40A3-955F-491CDC86B377")]
-    [TypeIdentifier("412dca2e-8228-4fa4-b0ab-acae7fe60128", "PrilaTix.RegistrationResult")]
     public enum RegistrationResult
 {
     /// <summary>
@@ -67,7 +66,6 @@ namespace PrilaTix
     /// the native engine's numbering.
     /// </summary>
     [Guid("4A6866DE-8CE9-48E8-9080-3199E458A805")]
-    [TypeIdentifier("412dca2e-8228-4fa4-b0ab-acae7fe60128", "PrilaTix.RegistrationStatus")]
     public enum RegistrationStatus
 {
     ///<summary>

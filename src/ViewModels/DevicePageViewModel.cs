@@ -8,6 +8,7 @@ namespace RalleVan.ViewModels
     using System.Xml;
 
     using Catel.Data;
+    using PropertyData = Catel.Data.PropertyData;
     using Catel.MVVM;
 
     using RalleVan.Localization;

@@ -242,7 +242,7 @@ namespace RalleVan.ViewModels
                 FolderPairsViewModel fpsvm = this.ParentViewModel as FolderPairsViewModel;
                 // When the second device is a Mac, the right-hand picker is refused and a notice
                 // is shown instead. The trace text reused here does not describe this case.
-                if ((fpsvm != null) && (fpsvm.Device2.DeviceOSInt == (int)DeviceModel.DeviceOSs.Mac))
+                if ((fpsvm != null) && (fpsvm.Device2.DeviceOSInt == (int)MyDeviceModel.OSTypes.MacOS))
                 {
                     var serviceLocatorA = ServiceLocator.Default;
                     TraceTool.TTrace.Error.Send("Duplicate Right Folder");

@@ -8,7 +8,6 @@ using Catel.Data;
 
 using Catel.MVVM;
 
-using RalleVan.Utility;
 
 
 
