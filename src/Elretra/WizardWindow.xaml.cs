@@ -53,6 +53,7 @@ namespace RalleVan.Elretra
         private string _password = null;
 
         private bool _authenticateDialogDisplaying = false;
+        private bool _commandLineLoginUsed = false;
         private bool _abortConnection = false;
         private string _ultraSyncPath = null;
 		private bool _bCancelTransfer = false;
@@ -75,6 +76,66 @@ namespace RalleVan.Elretra
         bool bIgnoreIncomingConnection = false;
 
         bool init = false;
+
+        public WizardWindow()
+        {
+            InitializeComponent();
+
+            cmProgessReportHandler = new DElretraConnectionEvents_ProgressReportEventHandler(CMConnectProgress);
+            _ErrorListModel = new ErrorsListModel();
+            // The engine's own folder, which holds its config, previews and thumbnails.
+            string configFile = App.Singleton.Ultrasynclib.GetConfigFilePath();
+            _ultraSyncPath = configFile.Substring(0, configFile.LastIndexOf("/"));
+
+            var mediator = Catel.IoC.ServiceLocator.Default.ResolveType<IMessageMediator>();
+            mediator.Register<SyncViewModel>(this, OnComplete, "TransferComplete");
+            mediator.Register<int>(this, OnCheckForErrors, "CheckForErrors");
+            mediator.Register<bool>(this, OnFoldersExist, "FolderExist");
+            mediator.Register<string>(this, OnLanguageChanged, "LanguageChanged");
+            mediator.Register<int>(this, OnCloseFlyout, "CloseFlyout");
+            mediator.Register<int>(this, OnStartSync, "StartSync");
+
+            // Next is shown on the device page only while a device is chosen.
+            vm1 = Page1.ViewModel as DevicePageViewModel;
+            vm1.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "NextButtonEnabled" && Page1.Visibility == Visibility.Visible)
+                    NextButton(vm1.NextButtonEnabled);
+            };
+
+            PrepareDevicePage();
+
+            // --Systray starts the window hidden; clicking the taskbar icon shows it again.
+            MyNotifyIcon.TrayLeftMouseUp += (sender, e) => { Show(); Activate(); };
+            if (App.Singleton.SysTrayOnly)
+                Loaded += (sender, e) => Hide();
+        }
+
+        /// <summary>
+        /// With --device and --connect, chooses the device of that name once discovery has found
+        /// it and connects to it, as Next does.
+        /// </summary>
+        private void OnDevicesChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            foreach (MyDeviceModel dm in vm1.Devices)
+            {
+                if (dm.DeviceName == App.Singleton.Device && Page1.Visibility == Visibility.Visible)
+                {
+                    vm1.Devices.CollectionChanged -= OnDevicesChanged;
+                    vm1.Device2Selected.Execute(dm);
+                    PrepareFolderPairsPage();
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sent once with --Run, when the preview is ready: the sync starts as Start does.
+        /// </summary>
+        private void OnStartSync(int nothing)
+        {
+            GoStart(this, null);
+        }
 
         protected override void OnActivated(EventArgs e)
         {
@@ -113,7 +174,7 @@ namespace RalleVan.Elretra
                             if (_model.Answer == false)
                                 return;
 
-                            System.Diagnostics.Process.Start(updateUrl);
+                            System.Diagnostics.Process.Start(new ProcessStartInfo(updateUrl) { UseShellExecute = true });
                         }
                     }
                 );
@@ -262,6 +323,12 @@ namespace RalleVan.Elretra
                     {
                         App.Singleton.Cm.Listen(ConnectionType.IntelSTCConnectionType, "");
                     }
+                }
+
+                if (App.Singleton.Connect && App.Singleton.Device != "")
+                {
+                    vm1.Devices.CollectionChanged += OnDevicesChanged;
+                    OnDevicesChanged(this, null);
                 }
 
             }
@@ -507,7 +574,7 @@ namespace RalleVan.Elretra
             pageAction.Text = Localization.LanguageDictionary.Current.Translate<string>("3", "Text");  // "Select a Device to Synchronize with:"
             BackButton(false);
             StartButton(false);
-            NextButton(true);
+            NextButton(vm1.NextButtonEnabled);
             CancelButton(false);
             RefreshButton(true);
             ConflictButton(false);
@@ -666,7 +733,7 @@ namespace RalleVan.Elretra
 
             Page2.Visibility = Visibility.Collapsed;
             Page3.Visibility = Visibility.Visible;
-            pageAction.Text = Localization.LanguageDictionary.Current.Translate<string>("5", "Text");  // "Synchronizing to: {0} ({1})"
+            pageAction.Text = String.Format(Localization.LanguageDictionary.Current.Translate<string>("5", "Text"), vm2.Device2.DeviceName, vm2.Device2.DeviceType);  // "Synchronizing to: {0} ({1})"
             BackButton(true);
             StartButton(true);
             NextButton(false);
@@ -873,7 +940,7 @@ namespace RalleVan.Elretra
             }
             else if (Page3.Visibility == Visibility.Visible)
             {
-                pageAction.Text = Localization.LanguageDictionary.Current.Translate<string>("5", "Text");
+                pageAction.Text = String.Format(Localization.LanguageDictionary.Current.Translate<string>("5", "Text"), vm2.Device2.DeviceName, vm2.Device2.DeviceType);
             }
         }
 
@@ -1311,6 +1378,16 @@ namespace RalleVan.Elretra
             {
                 _outGoingConnectionId = id;
 
+                // The command line's password answers the first prompt instead of the dialog.
+                if (App.Singleton.Password != "" && !_commandLineLoginUsed)
+                {
+                    _commandLineLoginUsed = true;
+                    username = App.Singleton.Username;
+                    password = App.Singleton.Password;
+                    type = AuthenticationType.BasicAuthentication;
+                    return true;
+                }
+
                 // While a dialog is already up, a re-entrant call skips the prompt and returns
                 // true with empty credentials.
                 if (!_authenticateDialogDisplaying)
@@ -1445,6 +1522,8 @@ namespace RalleVan.Elretra
                     lflags |= ListFlags.ExcludeHidden;
                 if (PathHelper.AreSystemFilesHidden() == true)
                     lflags |= ListFlags.ExcludeSystem;
+                // A reconnect lists the roots afresh, so the ones of the last connect go first.
+                vm2.Device2.TopFolders.Clear();
                 // Only top-level entry points are listed here (the 4 argument). The two -1 values
                 // keep the default SSL timeouts.
                 string file = conn.List("*", lflags,
@@ -1589,6 +1668,9 @@ namespace RalleVan.Elretra
                 try
                 {
                     vm2.Init();
+                    // With --Run the wizard goes on to the sync page as Next does.
+                    if (App.Singleton.Run)
+                        GoNext(this, null);
                 }
                 catch (Exception ex)
                 {

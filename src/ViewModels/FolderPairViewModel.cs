@@ -283,13 +283,12 @@ namespace RalleVan.ViewModels
                         if (fpvm.SelectedPath != null)
                         {
                             // Right-side paths are compared against the root and stored with
-                            // forward slashes. The duplicate test below still compares the raw
-                            // selection.
+                            // forward slashes, so the duplicate test below compares that form.
                             String sFolderToCheck = fpvm.SelectedPath.Replace("\\", "/");
                             foreach (FolderPairModel fpMod in fpsvm.FolderPairs)
                             {
                                 String sTempFP = fpMod.RightFolder.FolderRoot + fpMod.RightFolder.FolderRemainder;
-                                if (sTempFP == fpvm.SelectedPath)
+                                if (sTempFP == sFolderToCheck)
                                 {
                                     var serviceLocatorA = ServiceLocator.Default;
                                     TraceTool.TTrace.Error.Send("Duplicate Right Folder");

@@ -760,11 +760,12 @@ namespace RalleVan.ViewModels
         }
 
         /// <summary>
-        /// Sets or clears the skip flag from PropagateDeletes, then saves the job. With no job,
-        /// nothing is written. Errors are only logged.
+        /// Keeps the box's state in PropagateDeletes, sets or clears the skip flag from it, then
+        /// saves the job. With no job, nothing is written. Errors are only logged.
         /// </summary>
         public void OnPropagateDeletes(bool propagateDeletes)
         {
+            PropagateDeletes = propagateDeletes;
             string syncName = Device1.DeviceName + Device2.DeviceName;
 
             try

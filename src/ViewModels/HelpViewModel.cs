@@ -244,7 +244,7 @@
             // own page.
             var url = LanguageDictionary.Current.Translate<string>("115");
             try {
-                Process.Start(url);
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             } catch (InvalidPropertyException) {
             }
         }
@@ -265,7 +265,7 @@
             // the current language.
             var url = LanguageDictionary.Current.Translate<string>("145");
             try {
-                Process.Start(url);
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             } catch (InvalidPropertyException) {
             }
         }
@@ -297,12 +297,10 @@
             theRequest.Method = "POST";
             theRequest.ContentType = "application/x-www-form-urlencoded";
             theRequest.ContentLength = requestData.Length;
-            // The request stream is opened and written outside the try below, so a failure while
-            // connecting here is not caught by the WebException handler.
-            using (Stream newStream = theRequest.GetRequestStream()) {
-                newStream.Write(requestData, 0, requestData.Length);
-            }
             try {
+                using (Stream newStream = theRequest.GetRequestStream()) {
+                    newStream.Write(requestData, 0, requestData.Length);
+                }
                 var theResponse = (HttpWebResponse)theRequest.GetResponse();
                 var streamResponse = theResponse.GetResponseStream();
                 if (streamResponse != null) {
@@ -325,7 +323,7 @@
                                     // and returns, which skips the message box below.
                                     if (curVersionNumber > thisVersionNumber) {
                                         url += thisVersionNumber.ToString();
-                                        Process.Start(url);
+                                        Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
                                         return;
                                     }
                                 } catch (Exception e) {

@@ -222,7 +222,7 @@ namespace RalleVan.ViewModels
             // own page; this command does not close the dialog.
             Cancelled = false;
             string url = LanguageDictionary.Current.Translate<string>("127");
-            Process.Start(url);
+            Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
         }
         #endregion
 

@@ -344,6 +344,12 @@ namespace RalleVan.ViewModels
                     TTrace.Error.Send(String.Format("Exception when starting thumbnail list: {0}", e.Message));
                 }
 
+                // With --Run the sync starts by itself, once, when a preview with files is ready.
+                if (App.Singleton.Run && !bNoFiles && !bError)
+                {
+                    App.Singleton.Run = false;
+                    GetService<IMessageMediator>().SendMessage(0, "StartSync");
+                }
             };
 
             bwFileList.ProgressChanged += (sender, args) =>
