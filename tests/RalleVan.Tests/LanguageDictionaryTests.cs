@@ -2,6 +2,8 @@ using System;
 using System.Globalization;
 using System.IO;
 using RalleVan.Localization;
+using RalleVan.Properties;
+using RalleVan.ViewModels;
 using Xunit;
 
 namespace RalleVan.Tests
@@ -31,8 +33,9 @@ namespace RalleVan.Tests
                 Assert.Equal("Pictures", LanguageDictionary.Current.Translate<string>("10", "Text"));
                 Assert.Equal("OK", LanguageDictionary.Current.Translate<string>("128", "Content"));
 
-                // As SelectLanguageViewModel.ChangeLanguage switches it.
-                LanguageContext.Instance.Culture = CultureInfo.GetCultureInfo("de-DE");
+                // The language dialog switches it, and keeps the choice for the next start.
+                new SelectLanguageViewModel().ChangeLanguage.Execute("de-DE");
+                Assert.Equal("de", Settings.Default.Language);
                 Assert.Equal("Bilder", LanguageDictionary.Current.Translate<string>("10", "Text"));
                 Assert.Equal("Synchronisierung mit: {0} ({1})", LanguageDictionary.Current.Translate<string>("5"));
 

@@ -2,6 +2,10 @@ using System;
 using System.Globalization;
 using System.IO;
 using RalleVan.Localization;
+using Xunit;
+
+// The tests share the settings, the language context and the mediator, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace RalleVan.Tests
 {
