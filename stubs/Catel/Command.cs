@@ -6,31 +6,12 @@ using System.Windows.Input;
 namespace Catel.MVVM
 {
     /// <summary>A command that runs an action with no argument; it can always execute.</summary>
-    public class Command : ICommand
+    public class Command : Command<object>
     {
-        private readonly Action execute;
-
-        public Command(Action execute)
-        {
-            this.execute = execute;
-        }
-
-        /// <summary>Never raised: the command can always execute.</summary>
-        public event EventHandler CanExecuteChanged
-        {
-            add { }
-            remove { }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
         /// <summary>The parameter is ignored.</summary>
-        public void Execute(object parameter)
+        public Command(Action execute)
+            : base(parameter => execute())
         {
-            execute();
         }
     }
 
