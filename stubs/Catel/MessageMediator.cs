@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Reflection;
 
 namespace Catel.Messaging
 {
@@ -17,21 +18,26 @@ namespace Catel.Messaging
     }
 
     /// <summary>
-    /// Holds recipients strongly. Delivery runs on the sender's thread; a handler that throws is
-    /// traced and the others still run. Safe to use from any thread.
+    /// Holds recipients weakly, so that nobody has to unregister: a handler that is a method of
+    /// its recipient is made again from the live recipient, and a registration whose recipient is
+    /// gone is dropped. Delivery runs on the sender's thread; a handler that throws is traced and
+    /// the others still run. Safe to use from any thread.
     /// </summary>
     public class MessageMediator : IMessageMediator
     {
         private class Registration
         {
             public Type MessageType;
-            public object Recipient;
+            public WeakReference Recipient;
+            public MethodInfo Method;
+            /// <summary>Kept only for a handler that is not a method of the recipient.</summary>
             public Delegate Handler;
             public object Tag;
 
             public bool Matches(Type messageType, object recipient, Delegate handler, object tag)
             {
-                return MessageType == messageType && ReferenceEquals(Recipient, recipient) && Equals(Handler, handler) && Equals(Tag, tag);
+                return MessageType == messageType && ReferenceEquals(Recipient.Target, recipient) && Method == handler.Method &&
+                    (Handler == null || Equals(Handler, handler)) && Equals(Tag, tag);
             }
         }
 
@@ -43,10 +49,12 @@ namespace Catel.Messaging
             var handlers = new List<Action<TMessage>>();
             lock (registrations)
             {
+                registrations.RemoveAll(r => !r.Recipient.IsAlive);
                 foreach (var registration in registrations)
                 {
-                    if (registration.MessageType == typeof(TMessage) && Equals(registration.Tag, tag))
-                        handlers.Add((Action<TMessage>)registration.Handler);
+                    object recipient = registration.Recipient.Target;
+                    if (recipient != null && registration.MessageType == typeof(TMessage) && Equals(registration.Tag, tag))
+                        handlers.Add((Action<TMessage>)(registration.Handler ?? registration.Method.CreateDelegate(typeof(Action<TMessage>), recipient)));
                 }
             }
             foreach (var handler in handlers)
@@ -68,9 +76,17 @@ namespace Catel.Messaging
         {
             lock (registrations)
             {
+                registrations.RemoveAll(r => !r.Recipient.IsAlive);
                 if (registrations.Exists(r => r.Matches(typeof(TMessage), recipient, handler, tag)))
                     return false;
-                registrations.Add(new Registration { MessageType = typeof(TMessage), Recipient = recipient, Handler = handler, Tag = tag });
+                registrations.Add(new Registration
+                {
+                    MessageType = typeof(TMessage),
+                    Recipient = new WeakReference(recipient),
+                    Method = handler.Method,
+                    Handler = ReferenceEquals(handler.Target, recipient) ? null : handler,
+                    Tag = tag
+                });
                 return true;
             }
         }

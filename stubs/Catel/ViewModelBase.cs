@@ -51,9 +51,36 @@ namespace Catel.MVVM
         /// <summary>[Model] property name to the model this instance listens to.</summary>
         private readonly Dictionary<string, INotifyPropertyChanged> models = new Dictionary<string, INotifyPropertyChanged>();
 
+        /// <summary>What the models' PropertyChanged holds: a weak link back to this view model.</summary>
+        private readonly ModelListener listener;
+
         /// <summary>The flags have no effect; every call shape of the callers binds here.</summary>
         protected ViewModelBase(bool registerInMediator = true, bool addConstructorForExpressions = false, bool addParameterlessConstructorForSerialization = false, bool validateOnModelChange = false, bool useDataErrorInfoValidation = false, bool addIDataErrorInfoValidation = false)
         {
+            listener = new ModelListener(this);
+        }
+
+        /// <summary>
+        /// Passes a model's changes on to its view model while that lives, so that a model does
+        /// not keep its view models alive; once the view model is gone it stops listening.
+        /// </summary>
+        private sealed class ModelListener
+        {
+            private readonly WeakReference<ViewModelBase> owner;
+
+            public ModelListener(ViewModelBase owner)
+            {
+                this.owner = new WeakReference<ViewModelBase>(owner);
+            }
+
+            public void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
+            {
+                ViewModelBase viewModel;
+                if (owner.TryGetTarget(out viewModel))
+                    viewModel.OnMappedModelPropertyChanged(sender, e);
+                else
+                    ((INotifyPropertyChanged)sender).PropertyChanged -= OnPropertyChanged;
+            }
         }
 
         /// <summary>Raised by <see cref="Close"/>; a dialog shown for this view model closes.</summary>
@@ -117,10 +144,10 @@ namespace Catel.MVVM
             {
                 INotifyPropertyChanged old;
                 if (models.TryGetValue(modelName, out old) && old != null)
-                    old.PropertyChanged -= OnMappedModelPropertyChanged;
+                    old.PropertyChanged -= listener.OnPropertyChanged;
                 models[modelName] = model;
                 if (model != null)
-                    model.PropertyChanged += OnMappedModelPropertyChanged;
+                    model.PropertyChanged += listener.OnPropertyChanged;
             }
             if (model == null)
                 return;

@@ -165,8 +165,9 @@ namespace DalviFen
 
         /// <summary>
         /// Lists a device folder ("*" is its root) into a result file: mode 4 gives the entry
-        /// points; otherwise the folder is walked (recursively with DirectoriesRecursive, else one
-        /// level with its Directory entries), with running totals, into a Summary.
+        /// points, the five standard folders, made when missing; otherwise the folder is walked
+        /// (recursively with DirectoriesRecursive, else one level with its Directory entries), with
+        /// running totals when the flags ask for RunningTotals, into a Summary.
         /// </summary>
         public string List(string path, ListFlags flags, int mode = 0, int sendTimeout = -1, int receiveTimeout = -1)
         {
@@ -175,8 +176,9 @@ namespace DalviFen
                 XElement ls = new XElement("LS");
                 if (mode == 4)
                 {
-                    foreach ((string name, int csidl) in EntryPoints.Where(p => Directory.Exists(Remote(p.Name))))
+                    foreach ((string name, int csidl) in EntryPoints)
                     {
+                        Directory.CreateDirectory(Remote(name));
                         ls.Add(new XElement("Directory", new XAttribute("csidl", csidl), new XCData("/" + name)));
                     }
                 }
@@ -211,7 +213,8 @@ namespace DalviFen
                                 bytes += (ulong)((FileInfo)item).Length;
                             }
                         }
-                        if (Progress(UltrasyncProgress.LsRunningTotals, null, files, bytes, dirs) == CallbackReturn.CancelAllTransfers)
+                        if ((flags & ListFlags.RunningTotals) != 0 &&
+                            Progress(UltrasyncProgress.LsRunningTotals, null, files, bytes, dirs) == CallbackReturn.CancelAllTransfers)
                         {
                             break;
                         }
@@ -358,7 +361,7 @@ namespace DalviFen
                             continue;
                         }
                         kind = res == ConflictResolution.eConflictAlwaysCopyFromLocal ? Kind.Put :
-                            res == ConflictResolution.eConflictAlwaysCopyFromRemote ? Kind.Get : op.L.Time >= op.R.Time ? Kind.Put : Kind.Get;
+                            res == ConflictResolution.eConflictAlwaysCopyFromRemote ? Kind.Get : op.L.Time > op.R.Time ? Kind.Put : Kind.Get;
                         lrow = Long(lrow);
                         rrow = kind == Kind.Get ? Long(rrow) : rrow;
                     }
