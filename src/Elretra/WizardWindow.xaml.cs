@@ -633,6 +633,7 @@ namespace RalleVan.Elretra
                     {
                         // The connection completes asynchronously. Next stays disabled until
                         // CMConnectProgress reports success or failure.
+                        App.Singleton.AuthenticationTries = 0;
                         App.Singleton.Cm.ConnectAsync(vm2.Device2.UltraSyncDevice, iConnectionID, cType);
                         NextButton(false);
                     }
@@ -1152,7 +1153,7 @@ namespace RalleVan.Elretra
                var pws = serviceLocator.ResolveType<IPleaseWaitService>();
                pws.Hide();
                if (Page1.Visibility == Visibility.Visible)
-                   Application.Current.Dispatcher.Invoke((Action)(() => { NextButton(true); }));
+                   Application.Current.Dispatcher.Invoke((Action)(() => { NextButton(vm1.NextButtonEnabled); }));
                 connection2.Start();
                 connection2 = null;  // remove temp connection
 
@@ -1464,7 +1465,7 @@ namespace RalleVan.Elretra
                         // Show balloon in taskbar. The icon is a property of the window's thread,
                         // so the balloon is shown from there.
                         Dispatcher.BeginInvoke(new Action(() =>
-                            MyNotifyIcon.ShowNotification(title, msg, H.NotifyIcon.Core.NotificationIcon.None, MyNotifyIcon.Icon.Handle)));
+                            MyNotifyIcon.ShowNotification(title, msg)));
                         // A repeated id keeps its existing entry, so preview and error paths
                         // already stored for it survive.
                         if (!incomingConnections.ContainsKey(id))
@@ -1668,6 +1669,7 @@ namespace RalleVan.Elretra
                 try
                 {
                     vm2.Init();
+                    btnPropagateDelete.IsChecked = vm2.PropagateDeletes;
                     // With --Run the wizard goes on to the sync page as Next does.
                     if (App.Singleton.Run)
                         GoNext(this, null);
