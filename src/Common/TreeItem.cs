@@ -90,8 +90,8 @@ namespace RalleVan.Common
         {
             Stack<string> stack = new Stack<string>();
             var iter = this;
-            // The top node, or the first one marked IsRoot, contributes only its FolderRoot, never
-            // its Name.
+            // The first node marked IsRoot contributes only its FolderRoot, never its Name; so
+            // does the top node, unless it has no FolderRoot, as a top-level drive gives its Name.
             while (iter.Parent != null)
             {
                 if (iter.IsRoot)
@@ -99,7 +99,7 @@ namespace RalleVan.Common
                 stack.Push(iter.Name);
                 iter = iter.Parent;
             }
-            stack.Push(iter.FolderRoot);
+            stack.Push(iter.Parent == null && iter.FolderRoot == "" ? iter.Name : iter.FolderRoot);
 
             string ret = stack.Pop();
 

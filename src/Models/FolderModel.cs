@@ -83,8 +83,8 @@ namespace RalleVan.Models
 
         /// <summary>
         /// Unregister comes before Register so repeated remote updates leave exactly one handler
-        /// per tag instead of adding another each time. The tags carry no folder identity, so every
-        /// FolderModel registered here receives the same progress values.
+        /// per tag instead of adding another each time. The tags carry no folder identity, so the
+        /// handlers are removed again once the listing ends, leaving other folders' progress alone.
         /// </summary>
         private void SetupMessages()
         {
@@ -472,6 +472,11 @@ namespace RalleVan.Models
                 TTrace.Error.Send(String.Format("Unexpected exception listing: {0}, {1}", FolderName, ex.Message));
             }
 
+            IMessageMediator mediator = ServiceLocator.Default.ResolveType<IMessageMediator>();
+            mediator.Unregister<int>(this, OnFileProgress, "RemoteFiles");
+            mediator.Unregister<int>(this, OnFolderProgress, "RemoteFolders");
+            mediator.Unregister<ulong>(this, OnSizeProgress, "RemoteSize");
+
             // Placed after the catch, so the indicator is cleared even when the listing failed.
             bDoProgress = false;
             ShowGraphic = Visibility.Visible;
@@ -535,7 +540,7 @@ namespace RalleVan.Models
 
         /// <summary>
         /// Recounts a local folder tree synchronously. For "" or "\" no folder is walked and the
-        /// counts stay at zero. Only PathTooLongException is caught here.
+        /// counts stay at zero. A folder that can't be read leaves the counts at zero.
         /// </summary>
         public void PerformLocalUpdateFolder()
         {
@@ -565,8 +570,10 @@ namespace RalleVan.Models
                     if (path.Length <= 1) details = false;
 
                     FullDirList(di, "*", details);
+                    // No parent counted the top folder, so its failure takes back nothing.
+                    if (NumberOfSubfolders < 0) NumberOfSubfolders = 0;
                 }
-                catch (PathTooLongException e)
+                catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
                 }

@@ -23,6 +23,15 @@ namespace RalleVan.Tests
         }
 
         [Fact]
+        public void PickerPathsStartFromTheDriveOrTheListedRoot()
+        {
+            var drive = new DriveTreeItem(@"C:\", System.IO.DriveType.Fixed, null);
+            Assert.Equal(@"C:\Users\bob", new TreeItem("bob", "", new TreeItem("Users", "", drive, 0), 0).GetFullPath());
+            var listed = new TreeItem("DCIM", "/storage/emulated/0/DCIM", drive, 3) { IsRoot = true };
+            Assert.Equal("/storage/emulated/0/DCIM/Camera", new TreeItem("Camera", "", listed, 3).GetFullPath());
+        }
+
+        [Fact]
         public void StatusCodesBecomeTheirTexts()
         {
             TestDictionaries.UseEnglish();
