@@ -40,17 +40,19 @@ namespace RalleVan.ViewModels
 
             // A failing WMI query is only logged, which leaves boolBat at 0 so the machine is
             // shown as a desktop.
-            var vcSearch = new ManagementObjectSearcher(@"select * from Win32_Battery");
+            using var vcSearch = new ManagementObjectSearcher(@"select * from Win32_Battery");
             if (vcSearch != null)
             {
                 try
                 {
                     // The loop body only flags that a battery exists, so any number of batteries
                     // above zero gives the same result.
-                    foreach (ManagementObject searchResult in vcSearch.Get())
-                    {
-                        boolBat = 1;
-                    }
+                    using (ManagementObjectCollection results = vcSearch.Get())
+                        foreach (ManagementObject searchResult in results)
+                        {
+                            boolBat = 1;
+                            searchResult.Dispose();
+                        }
                 }
                 catch (Exception ex)
                 {

@@ -109,7 +109,7 @@ namespace RalleVan.ViewModels
 		/// <summary>
 		/// A single worker is reused for every start and cancel of this file's transfer.
 		/// </summary>
-		private readonly BackgroundWorker bw = new BackgroundWorker();
+		private readonly BackgroundWorker bw = new BackgroundWorker { WorkerSupportsCancellation = true };
 
 		#endregion
 
@@ -223,11 +223,13 @@ namespace RalleVan.ViewModels
 			get { return GetValue<string>(LongFilePathProperty); }
 			set
 			{
+				string oldMsg = (this.IsLocal ? "S" : "R") + LongFilePath;
 				SetValue(LongFilePathProperty, value);
 				// The tag is rebuilt from FileModel.LongFilePath rather than from value. When the
 				// model property is mapped to this view model, that value is expected to already
-				// match the one just set.
+				// match the one just set. The old path's tag is dropped first.
 				IMessageMediator mediator = this.ServiceLocator.ResolveType<Catel.Messaging.IMessageMediator>();
+				mediator.Unregister<ulong>(this, OnProgress, oldMsg);
 				if (value != null)
 				{
 					string msg;
@@ -446,16 +448,14 @@ namespace RalleVan.ViewModels
 			DoEvents();
 
 			// The overall progress receives only the increment since the previous message. With
-			// 300 then 750 bytes reported, it gets 300 and then 450. Messages for a zero-size file
-			// leave bytesTransferred unclamped, and a value lower than the previous one would wrap
-			// this ulong subtraction.
+			// 300 then 750 bytes reported, it gets 300 and then 450. A count lower than the
+			// previous one starts a new transfer, so it is counted from zero.
+			if (bytesTransferred < bytesPreviouslyTransferred) bytesPreviouslyTransferred = 0;
 			ulong delta = bytesTransferred - bytesPreviouslyTransferred;
 			IMessageMediator mediator = this.GetService<IMessageMediator>();
 			mediator.SendMessage(delta, "FileProgress");
 
-			// Stored after sending, so each delta is measured from the last reported total. The
-			// field is never reset, so a second transfer through this instance measures its first
-			// delta from the previous transfer's final count.
+			// Stored after sending, so each delta is measured from the last reported total.
 			bytesPreviouslyTransferred = bytesTransferred;
 		}
 

@@ -436,16 +436,18 @@ namespace RalleVan.ViewModels
                 TraceTool.TTrace.Error.Send(String.Format("Unexpected exception reading sync job in FolderPairsViewModel Init: {0}, {1}", syncName, ex.Message));
             }
 
-            // Update Model
-            ThreadPool.QueueUserWorkItem(o => UpdateFolderPairs());
+            // Update Model. The pool thread walks a copy taken here, so pairs added or removed
+            // on the UI thread meanwhile don't change the list it walks.
+            FolderPairModel[] pairs = FolderPairs.ToArray();
+            ThreadPool.QueueUserWorkItem(o => UpdateFolderPairs(pairs));
         }
 
-        private void UpdateFolderPairs()
+        private void UpdateFolderPairs(FolderPairModel[] pairs)
         {
             // This runs on a thread-pool thread, so the frame is pushed on that thread's own
             // dispatcher, not the one that owns FolderPairs.
             DoEvents();
-            foreach (FolderPairModel item in FolderPairs)
+            foreach (FolderPairModel item in pairs)
             {
                 if(item.LeftFolder != null)
                     item.LeftFolder.UpdateFolder();

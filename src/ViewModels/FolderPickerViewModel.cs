@@ -50,6 +50,7 @@ namespace RalleVan.ViewModels
             : base(registerInMediator: true, addConstructorForExpressions: false,
             addParameterlessConstructorForSerialization: false)
         {
+            FolderPickerControl = folderPickerControl;
         }
         #endregion
 

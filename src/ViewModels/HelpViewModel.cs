@@ -246,6 +246,8 @@
             try {
                 Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             } catch (InvalidPropertyException) {
+            } catch (System.ComponentModel.Win32Exception) {
+                // No program is registered to open the address.
             }
         }
 
@@ -267,6 +269,8 @@
             try {
                 Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             } catch (InvalidPropertyException) {
+            } catch (System.ComponentModel.Win32Exception) {
+                // No program is registered to open the address.
             }
         }
 
@@ -301,11 +305,11 @@
                 using (Stream newStream = theRequest.GetRequestStream()) {
                     newStream.Write(requestData, 0, requestData.Length);
                 }
-                var theResponse = (HttpWebResponse)theRequest.GetResponse();
+                using var theResponse = (HttpWebResponse)theRequest.GetResponse();
                 var streamResponse = theResponse.GetResponseStream();
                 if (streamResponse != null) {
                     try {
-                        var streamReader = new StreamReader(streamResponse);
+                        using var streamReader = new StreamReader(streamResponse);
                         string inputLine;
                         while ((inputLine = streamReader.ReadLine()) != null) {
                             // The first line containing "Version=", in any case, is parsed; the

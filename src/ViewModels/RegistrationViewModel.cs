@@ -222,7 +222,14 @@ namespace RalleVan.ViewModels
             // own page; this command does not close the dialog.
             Cancelled = false;
             string url = LanguageDictionary.Current.Translate<string>("127");
-            Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+            try
+            {
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                // No program is registered to open the address.
+            }
         }
         #endregion
 

@@ -208,8 +208,8 @@ namespace RalleVan.ViewModels
                     string previewFilename = ultrasyncConnection.previewFile;
                     // The preview file path uses forward slashes, so the folder part ends at the
                     // last "/". Every thumbnail in this run is written to, or looked up in, this
-                    // folder.
-                    thumbDir = previewFilename.Substring(0, previewFilename.LastIndexOf("/"));
+                    // folder. No preview file leaves it null.
+                    thumbDir = previewFilename?.Substring(0, previewFilename.LastIndexOf("/"));
                     if (previewFilename != null)
                     {
                         TTrace.Debug.Send(String.Format("Preview file: {0}", previewFilename));
@@ -318,6 +318,13 @@ namespace RalleVan.ViewModels
                 var pleaseWaitService1 = GetService<IPleaseWaitService>();
                 pleaseWaitService1.Hide();
 
+                // A preview that threw is shown as one with errors, whose dialog also sends the
+                // completion message.
+                if (args.Error != null)
+                {
+                    bError = true;
+                    DisplayErrorDialog();
+                }
 
                 // The counters restart for every preview. This keeps the Sent, Received, Renamed
                 // and Deleted totals for one sync from carrying over into the next.
@@ -909,7 +916,7 @@ namespace RalleVan.ViewModels
                     TotalFileSize += model.LeftFile.FileSize;
                     file1.LongFilePath = PathHelper.ToLongFilePath(model.LeftFile.FilePath);
                 }
-                else // (resolution == ConflictPairModel.Directions.Left)) // Left
+                else if (model.Direction == ConflictPairModel.Directions.Left) // Left; a Skip pair adds nothing
                 {
                     TotalFileSize += model.RightFile.FileSize;
                     file2.LongFilePath = PathHelper.ToLongFilePath(model.RightFile.FilePath); // Always the RightFilePath, even on bidirectional sync. This is the newest
@@ -1433,9 +1440,6 @@ namespace RalleVan.ViewModels
 									string tmpGUID = syncJob2.getGuid(leftFolder);
 									bChanged = true;
 
-									// Update the GUID for in the folder Pair 
-									entry.Guid = tmpGUID;
-
 									// Update the GUID For in the collection used to sync paused or inprogress
 									// this is new though so this may be redundant
 									for (int j = 0; j < SyncFolderPairs.Count; j++)
@@ -1445,6 +1449,10 @@ namespace RalleVan.ViewModels
 											SyncFolderPairs[j].Guid = tmpGUID;
 										}
 									}
+
+									// Update the GUID for in the folder Pair, after the collection
+									// has been matched by the old one
+									entry.Guid = tmpGUID;
 								}
 							}
 							else
@@ -1462,7 +1470,8 @@ namespace RalleVan.ViewModels
 					else
 					{
 						// we've strated a new paired job with no folder pairs. don't do a write job, just delete any existing job. 
-						for (uint i = 0; i < syncJob.fileSetLength; i++)
+						// From the last entry down, so a removal doesn't move the entries still to come.
+						for (uint i = syncJob.fileSetLength; i-- > 0; )
 						{
 							String lFolder, rFolder;
 							SyncDirection sd;
@@ -1506,6 +1515,7 @@ namespace RalleVan.ViewModels
 			catch (Exception e)
 			{
 				TTrace.Error.Send(String.Format("Exception in UpdateFromFolderPairs: {0}", e.Message));
+				pleaseWaitService1.Hide();
 
 				MetroMessageBoxDialogViewModel vm = new MetroMessageBoxDialogViewModel(new MetroMessageBoxModel
 				{
@@ -1587,6 +1597,9 @@ namespace RalleVan.ViewModels
 					}
 					catch
 					{
+						// A resolution or sync that throws has failed, as a false PerformSync has.
+						messageMediator.SendMessage(1, "CheckForErrors");
+						return;
 					}
 					uql.SendStatusToRemote("Sync Complete");
 
@@ -1640,7 +1653,8 @@ namespace RalleVan.ViewModels
 			    file.bDoProgress = true;
 			    file.IsTransferring = false;
 			  }
-			ultrasyncConnection.Disconnect();
+			// No preview run, or one that found no files, leaves no connection here.
+			ultrasyncConnection?.Disconnect();
 		}
 
   /// <summary>
@@ -1832,7 +1846,7 @@ namespace RalleVan.ViewModels
 		{
 			try
 			{
-				Image img = System.Drawing.Image.FromFile(fileName);
+				using Image img = System.Drawing.Image.FromFile(fileName);
 
 				int imgMaxHeight = 50;
 				int imgMaxWidth = 50;
@@ -1848,7 +1862,7 @@ namespace RalleVan.ViewModels
 					// Square images take this branch and stay at 50×50.
 					imgMaxWidth = imgMaxHeight * imgWidth / imgHeight;
 				}
-				Image imsm1 = img.GetThumbnailImage(imgMaxWidth, imgMaxHeight, new Image.GetThumbnailImageAbort(ThumbnailCallback), IntPtr.Zero);
+				using Image imsm1 = img.GetThumbnailImage(imgMaxWidth, imgMaxHeight, new Image.GetThumbnailImageAbort(ThumbnailCallback), IntPtr.Zero);
 				imsm1.Save(destination, System.Drawing.Imaging.ImageFormat.Png);
 			}
 			catch (Exception)

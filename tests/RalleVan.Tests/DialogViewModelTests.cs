@@ -102,6 +102,17 @@ namespace RalleVan.Tests
         }
 
         [Fact]
+        public void AFileRowsTransferStartsAndStops()
+        {
+            // As SyncViewModel.OnCancel marks each listed file as no longer transferring.
+            var vm = new FileViewModel(new FileModel("a.jpg", 10, "/Pictures", false));
+            vm.IsTransferring = true;
+            Assert.True(vm.IsTransferring);
+            vm.IsTransferring = false;
+            Assert.False(vm.IsTransferring);
+        }
+
+        [Fact]
         public void TheAllRowSetsEveryPairsDirectionAndOkCloses()
         {
             var model = new ConflictModel { AllPair = new ConflictPairModel(new ConflictFileModel(), new ConflictFileModel(), 0) };
