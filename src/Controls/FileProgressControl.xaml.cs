@@ -22,7 +22,8 @@ namespace RalleVan.Controls
         private Boolean bShowSize1 ;
         private Int32 currentProgress ;
         private bool isTransferring ;
-        private readonly BackgroundWorker bw;
+        private bool transferRequested ;
+        private readonly BackgroundWorker bw = new BackgroundWorker { WorkerSupportsCancellation = true };
         private System.Uri operationImage ;
         private System.Uri thumbnailImage ;
         private bool bIsLocal = false ;
@@ -103,7 +104,7 @@ namespace RalleVan.Controls
         {
             get
             {
-                bool current = isTransferring;
+                bool current = transferRequested;
                 if (!this.isTransferring && current)
                 {
                     isTransferring = true;
@@ -118,7 +119,7 @@ namespace RalleVan.Controls
             }
             set
             {
-                isTransferring = value;
+                transferRequested = value;
             }
         }
         private void OnStartTransfer()

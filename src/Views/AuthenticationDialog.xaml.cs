@@ -100,6 +100,7 @@ namespace RalleVan.Views
 
         private void MetroWindow_Closed(object sender, EventArgs e)
         {
+            ServiceLocator.Default.ResolveType<IMessageMediator>().Unregister<int>(this, OnComplete, "AuthenticationComplete");
         }
 
         /// <summary>

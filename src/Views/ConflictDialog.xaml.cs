@@ -38,6 +38,7 @@ namespace RalleVan.Views
             var messageMediator = serviceLocator.ResolveType<IMessageMediator>();
             messageMediator.Unregister<int>(this, OnComplete, "ConflictDialogComplete");
             messageMediator.Register<int>(this, OnComplete, "ConflictDialogComplete");
+            Closed += (sender, e) => messageMediator.Unregister<int>(this, OnComplete, "ConflictDialogComplete");
 
             this.Owner = Application.Current.MainWindow;
         }

@@ -37,6 +37,7 @@ namespace RalleVan.Views
             var messageMediator = serviceLocator.ResolveType<IMessageMediator>();
             messageMediator.Unregister<int>(this, OnComplete, "ErrorsListDialogComplete");
             messageMediator.Register<int>(this, OnComplete, "ErrorsListDialogComplete");
+            Closed += (sender, e) => messageMediator.Unregister<int>(this, OnComplete, "ErrorsListDialogComplete");
 
         }
 

@@ -31,7 +31,7 @@ namespace RalleVan.Views
         
         
         /// <summary>
-        /// Null when the parameterless constructor is used.
+        /// Null when the parameterless constructor is used, until a view model arrives as DataContext.
         /// </summary>
         FolderPickerViewModel viewModel;
 
@@ -40,7 +40,7 @@ namespace RalleVan.Views
         public FolderPicker()
             : this(null)
         {
-
+            DataContextChanged += (sender, e) => viewModel = e.NewValue as FolderPickerViewModel;
         }
 
         

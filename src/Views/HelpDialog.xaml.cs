@@ -43,6 +43,7 @@ namespace RalleVan.Views
             var messageMediator = serviceLocator.ResolveType<IMessageMediator>();
             messageMediator.Unregister<int>(this, OnComplete, "HelpComplete");
             messageMediator.Register<int>(this, OnComplete, "HelpComplete");
+            Closed += (sender, e) => messageMediator.Unregister<int>(this, OnComplete, "HelpComplete");
 
             // OnActivated positions the dialog against Owner, so the main window is assigned
             // before the dialog is shown.

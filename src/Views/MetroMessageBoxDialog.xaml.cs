@@ -36,6 +36,7 @@ namespace RalleVan.Views
             var messageMediator = serviceLocator.ResolveType<IMessageMediator>();
             messageMediator.Unregister<int>(this, OnComplete, "MessageComplete");
             messageMediator.Register<int>(this, OnComplete, "MessageComplete");
+            Closed += (sender, e) => messageMediator.Unregister<int>(this, OnComplete, "MessageComplete");
 
             this.Owner = Application.Current.MainWindow;
         }

@@ -28,6 +28,7 @@ namespace RalleVan.Views
             var messageMediator = serviceLocator.ResolveType<IMessageMediator>();
             messageMediator.Unregister<int>(this, OnComplete, "YesNoComplete");
             messageMediator.Register<int>(this, OnComplete, "YesNoComplete");
+            Closed += (sender, e) => messageMediator.Unregister<int>(this, OnComplete, "YesNoComplete");
 
             // Without an owner, OnActivated skips positioning. If there is no main window yet,
             // Owner stays null.

@@ -25,6 +25,7 @@ namespace RalleVan.Views
             var messageMediator = serviceLocator.ResolveType<IMessageMediator>();
             messageMediator.Unregister<int>(this, OnComplete, "ProgramSettingsComplete");
             messageMediator.Register<int>(this, OnComplete, "ProgramSettingsComplete");
+            Closed += (sender, e) => messageMediator.Unregister<int>(this, OnComplete, "ProgramSettingsComplete");
         }
 
         /// <summary>

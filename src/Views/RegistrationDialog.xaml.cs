@@ -25,6 +25,7 @@ namespace RalleVan.Views
             var messageMediator = serviceLocator.ResolveType<IMessageMediator>();
             messageMediator.Unregister<int>(this, OnComplete, "RegistrationComplete");
             messageMediator.Register<int>(this, OnComplete, "RegistrationComplete");
+            Closed += (sender, e) => messageMediator.Unregister<int>(this, OnComplete, "RegistrationComplete");
 
             // Owner is assigned here so that OnActivated can centre the dialog on the main window.
             Owner = System.Windows.Application.Current.MainWindow;

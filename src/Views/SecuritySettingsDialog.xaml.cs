@@ -26,6 +26,7 @@ namespace RalleVan.Views
             // "SettingsComplete".
             messageMediator.Unregister<int>(this, OnComplete, "SettingsComplete");
             messageMediator.Register<int>(this, OnComplete, "SettingsComplete");
+            Closed += (sender, e) => messageMediator.Unregister<int>(this, OnComplete, "SettingsComplete");
         }
 
         /// <summary>

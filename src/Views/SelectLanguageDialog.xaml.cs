@@ -25,6 +25,7 @@ namespace RalleVan.Views
             // "SelectLanguagesComplete".
             messageMediator.Unregister<int>(this, OnComplete, "SelectLanguagesComplete");
             messageMediator.Register<int>(this, OnComplete, "SelectLanguagesComplete");
+            Closed += (sender, e) => messageMediator.Unregister<int>(this, OnComplete, "SelectLanguagesComplete");
         }
 
         /// <summary>

@@ -27,6 +27,7 @@ namespace RalleVan.Views
             var messageMediator = serviceLocator.ResolveType<IMessageMediator>();
             messageMediator.Unregister<int>(this, OnComplete, "SyncDialogComplete");
             messageMediator.Register<int>(this, OnComplete, "SyncDialogComplete");
+            Closed += (sender, e) => messageMediator.Unregister<int>(this, OnComplete, "SyncDialogComplete");
         }
 
         /// <summary>
