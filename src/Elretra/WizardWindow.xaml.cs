@@ -379,7 +379,7 @@ namespace RalleVan.Elretra
             }
             try
             {
-                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
+                using HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
 
                 Stream stream = resp.GetResponseStream();
 

@@ -85,8 +85,8 @@ namespace RalleVan.Views
                 if (Owner.WindowState == WindowState.Maximized)
                 {
                     this.Left = 0;
-                    this.Top = (Owner.Height - 200) / 2;
-                    this.Width = Owner.Width ;
+                    this.Top = (Owner.ActualHeight - 200) / 2;
+                    this.Width = Owner.ActualWidth ;
                 }
                 else
                 {

@@ -108,8 +108,8 @@ namespace RalleVan.Views
                 if (Owner.WindowState == WindowState.Maximized)
                 {
                     this.Left = 0;
-                    this.Top = (Owner.Height - 400) / 2;
-                    this.Width = Owner.Width;
+                    this.Top = (Owner.ActualHeight - 400) / 2;
+                    this.Width = Owner.ActualWidth;
                 }
                 else
                 {

@@ -85,8 +85,8 @@ namespace RalleVan.Views
                     this.Left = 0;
                     // 200 is taken as the dialog's height. An 800-high owner gives Top = (800 -
                     // 200) / 2 = 300.
-                    this.Top = (Owner.Height - 200) / 2;
-                    this.Width = Owner.Width;
+                    this.Top = (Owner.ActualHeight - 200) / 2;
+                    this.Width = Owner.ActualWidth;
                 }
                 else
                 {

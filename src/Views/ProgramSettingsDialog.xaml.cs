@@ -69,8 +69,8 @@ namespace RalleVan.Views
                     this.Left = 0;
                     // 300 is taken as this dialog's height. A 900-high owner gives Top = (900 -
                     // 300) / 2 = 300.
-                    this.Top = (Owner.Height - 300) / 2;
-                    this.Width = Owner.Width;
+                    this.Top = (Owner.ActualHeight - 300) / 2;
+                    this.Width = Owner.ActualWidth;
                 }
                 else
                 {

@@ -70,8 +70,8 @@ namespace RalleVan.Views
                     this.Left = 0;
                     // 300 is taken as the dialog's height. A 700-high owner gives Top = (700 -
                     // 300) / 2 = 200.
-                    this.Top = (Owner.Height - 300) / 2;
-                    this.Width = Owner.Width;
+                    this.Top = (Owner.ActualHeight - 300) / 2;
+                    this.Width = Owner.ActualWidth;
                 }
                 else
                 {

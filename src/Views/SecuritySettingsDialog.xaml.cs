@@ -69,8 +69,8 @@ namespace RalleVan.Views
                 {
                     this.Left = 0;
                     // 200 is taken as the dialog's height. A 600-high owner gives Top = 200.
-                    this.Top = (Owner.Height - 200) / 2;
-                    this.Width = Owner.Width;
+                    this.Top = (Owner.ActualHeight - 200) / 2;
+                    this.Width = Owner.ActualWidth;
                 }
                 else
                 {
