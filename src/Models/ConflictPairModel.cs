@@ -41,13 +41,13 @@ namespace RalleVan.Models
             // (enum 0) and 8 gives Skip (enum 2), so never cast one to the other.
             switch(syncDirection)
             {
-                case 0:
+                case SyncDirections.Newest:
                     Direction = Directions.Newest;
                     break;
-                case 1:
+                case SyncDirections.Right:
                     Direction = Directions.Right;
                     break;
-                case 2:
+                case SyncDirections.Left:
                     Direction = Directions.Left;
                     break;
                 case 8:

@@ -149,7 +149,7 @@ namespace RalleVan.ViewModels
             {
                 // Pairs that match one of these SyncDirection and direction combinations are left
                 // untouched. Every other pair falls through to the else branch.
-                if ((cpm.SyncDirection != SyncDirections.Length &&
+                if ((cpm.SyncDirection != SyncDirections.Newest &&
                     direction == ConflictPairModel.Directions.Newest) ||
                     (cpm.SyncDirection == SyncDirections.Left && 
                     direction == ConflictPairModel.Directions.Left) ||
