@@ -304,8 +304,7 @@ namespace RalleVan.Common
 		{
 			string strFolderType = LanguageDictionary.Current.Translate<string>("14", "Text"); //"File";
 
-			FolderModel.FolderTypes s = ftype;
-			switch (s)
+			switch (ftype)
 			{
 			case FolderModel.FolderTypes.Documents:
 				strFolderType = LanguageDictionary.Current.Translate<string>("13", "Text");
@@ -330,8 +329,7 @@ namespace RalleVan.Common
 		{
 			string strFolderType = LanguageDictionary.Current.Translate<string>("14", "Text"); //"File";
 
-			string s = ftype;
-			switch (s)
+			switch (ftype)
 			{
 			case "Documents":
 				strFolderType = LanguageDictionary.Current.Translate<string>("13", "Text");

@@ -52,8 +52,7 @@ namespace RalleVan.Common
                 suffix = " B";
             }
 
-            string precision = "2";
-            return String.Format("{0:N" + precision + "}{1}", src, suffix);
+            return String.Format("{0:N2}{1}", src, suffix);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo language)
