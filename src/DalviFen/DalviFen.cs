@@ -16,10 +16,6 @@ namespace DalviFen
         ///</summary>
         Success = 0x00000000,
         /// <summary>
-        /// Same code as Success, the name the thumbnail transfers compare with.
-        /// </summary>
-        eFileTransferResult_Ok = 0x00000000,
-        /// <summary>
         ///The file was not found
         ///</summary>
         FileNotFound = 0x00000002,
@@ -285,16 +281,6 @@ namespace DalviFen
         ///Remote system is considered the 'master'
         ///</summary>
         eSyncRemoteToLocal = 2,
-        /// <summary>
-        /// Other names of 0, 1 and 2: copy from left is local to remote, copy from right is
-        /// remote to local.
-        /// </summary>
-        eSyncBidirectional = 0,
-        eSyncCopyFromLeft = 1,
-        eSyncCopyFromRight = 2,
-        eSyncDirectionBidirectional = 0,
-        eSyncDirectionRightOnly = 1,
-        eSyncDirectionLeftOnly = 2,
         /// <summary>
         ///Disabled
         ///</summary>

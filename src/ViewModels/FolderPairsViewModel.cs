@@ -352,17 +352,17 @@ namespace RalleVan.ViewModels
                         // declared outside the loop.
                         switch (dir)
                         {
-                            case (int)SyncDirection.eSyncDirectionBidirectional:
+                            case (int)SyncDirection.eSyncBiDirectional:
                                 {
                                     currentDirection = FolderPairModel.Directions.Bidirectional;
                                     break;
                                 }
-                            case (int)SyncDirection.eSyncDirectionRightOnly:
+                            case (int)SyncDirection.eSyncLocalToRemote:
                                 {
                                     currentDirection = FolderPairModel.Directions.Right;
                                     break;
                                 }
-                            case (int)SyncDirection.eSyncDirectionLeftOnly:
+                            case (int)SyncDirection.eSyncRemoteToLocal:
                                 {
                                     currentDirection = FolderPairModel.Directions.Left;
                                     break;

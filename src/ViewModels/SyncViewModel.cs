@@ -159,9 +159,9 @@ namespace RalleVan.ViewModels
                                     getThumb.thumbnailFlags = (uint)FileTransferFlags.eGetThumb;
 
                                     var getStatus = ultrasyncConnection.FileTransfer(getThumblist);
-                                    if (getStatus != FileTransferStatus.eFileTransferResult_Ok ||
-                                      getThumb.localStatus != FileTransferStatus.eFileTransferResult_Ok ||
-                                      getThumb.remoteStatus != FileTransferStatus.eFileTransferResult_Ok)
+                                    if (getStatus != FileTransferStatus.Success ||
+                                      getThumb.localStatus != FileTransferStatus.Success ||
+                                      getThumb.remoteStatus != FileTransferStatus.Success)
                                     {// wasn't an error. didn't get thumbnail, so we'll just leave it at the default folder icon
                                         // A failed thumbnail fetch is only written to the console.
                                         // The entry keeps whatever image its Uri resolves to.
@@ -836,9 +836,9 @@ namespace RalleVan.ViewModels
                     getThumb.thumbnailFlags = (uint)FileTransferFlags.eGetThumb;
 
                     var getStatus = ultrasyncConnection.FileTransfer(getThumblist);
-                    if (getStatus != FileTransferStatus.eFileTransferResult_Ok ||
-                      getThumb.localStatus != FileTransferStatus.eFileTransferResult_Ok ||
-                      getThumb.remoteStatus != FileTransferStatus.eFileTransferResult_Ok)
+                    if (getStatus != FileTransferStatus.Success ||
+                      getThumb.localStatus != FileTransferStatus.Success ||
+                      getThumb.remoteStatus != FileTransferStatus.Success)
                     {// wasn't an error. didn't get thumbnail, so we'll just leave it at the default folder icon
                         System.Console.WriteLine("Get of thumbnail for {0} failed: status = {1}; {2}; {3}",
                           secondPath, getStatus, getThumb.localStatus, getThumb.remoteStatus);
@@ -1352,11 +1352,11 @@ namespace RalleVan.ViewModels
 								// with the UI. When uesr starts to sync, the UI must be updated. And the Syncjob must be updated.
 								switch (entry.Direction)
 								{
-									case FolderPairModel.Directions.Bidirectional: newDirection = (int)SyncDirection.eSyncBidirectional; break;
-									case FolderPairModel.Directions.Right: newDirection = (int)SyncDirection.eSyncCopyFromLeft; break;
-									case FolderPairModel.Directions.Left: newDirection = (int)SyncDirection.eSyncCopyFromRight; break;
+									case FolderPairModel.Directions.Bidirectional: newDirection = (int)SyncDirection.eSyncBiDirectional; break;
+									case FolderPairModel.Directions.Right: newDirection = (int)SyncDirection.eSyncLocalToRemote; break;
+									case FolderPairModel.Directions.Left: newDirection = (int)SyncDirection.eSyncRemoteToLocal; break;
 									default:
-										newDirection = (int)SyncDirection.eSyncBidirectional;
+										newDirection = (int)SyncDirection.eSyncBiDirectional;
 										break;
 								}
 

@@ -268,11 +268,11 @@ namespace DalviFen
                         }
                         bool newL = inL && !(known && Same(ls, old)), newR = inR && !(known && Same(rs, old));
                         Kind kind;
-                        if (e.Direction == SyncDirection.eSyncCopyFromLeft)
+                        if (e.Direction == SyncDirection.eSyncLocalToRemote)
                         {
                             kind = inL ? Kind.Put : Kind.DeleteRemote;
                         }
-                        else if (e.Direction == SyncDirection.eSyncCopyFromRight)
+                        else if (e.Direction == SyncDirection.eSyncRemoteToLocal)
                         {
                             kind = inR ? Kind.Get : Kind.DeleteLocal;
                         }
@@ -460,7 +460,7 @@ namespace DalviFen
             }
             lock (busy)
             {
-                FileTransferStatus result = FileTransferStatus.eFileTransferResult_Ok;
+                FileTransferStatus result = FileTransferStatus.Success;
                 foreach (FileTransferListEntry entry in list.Entries)
                 {
                     try
