@@ -599,7 +599,6 @@ namespace RalleVan
         /// </summary>
         public void SetLanguageDictionary()
         {
-            ResourceDictionary dictionary = new ResourceDictionary();
             string path = System.Windows.Forms.Application.StartupPath;
 
             try

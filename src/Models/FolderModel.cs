@@ -403,7 +403,6 @@ namespace RalleVan.Models
                     //between devices "/" and other directories
                     if (path == FolderRoot)
                     {
-                        String rootFolder = App.Singleton.RemoteDesktopRoot;
                         // Empty, "/Volumes/" and "/storage/emulated/0" are listed directories-only
                         // from "*" with the extra argument 1. Any other root gets the recursive
                         // files listing used for ordinary folders.
@@ -436,7 +435,6 @@ namespace RalleVan.Models
                         // List returns the location of the response, not XML text, so Load reads
                         // the response from there.
                         xmlDoc.Load(xmlfile);
-                        XmlElement elem = xmlDoc.DocumentElement;
                         // A response without this Summary element leaves all counts and the size
                         // at zero.
                         XmlElement ss = (XmlElement)xmlDoc.DocumentElement.SelectSingleNode("/Response/LS/Summary");
