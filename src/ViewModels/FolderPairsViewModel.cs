@@ -269,7 +269,7 @@ namespace RalleVan.ViewModels
                 messenger.SendMessage(true, "VideoButton");
                 // Pictures and Video are always enabled. The other three buttons depend only on
                 // this device OS value.
-                if (Device2.DeviceOSInt == 3)
+                if (Device2.DeviceOSInt == (int)MyDeviceModel.OSTypes.iOS)
                 {
                     messenger.SendMessage(false, "MusicButton");
                     messenger.SendMessage(false, "DocumentsButton");
@@ -323,10 +323,10 @@ namespace RalleVan.ViewModels
                         // Bit value 4 in the stored direction marks the pair as switched off. It
                         // is stripped so the rest can match the SyncDirection cases: a stored
                         // value of 4 + d gives isEnabled false and dir d.
-                        if ((dir & 4) == 4)
+                        if ((dir & (int)SyncDirection.eSyncDisabled) == (int)SyncDirection.eSyncDisabled)
                         {
                             isEnabled = false;
-                            dir = dir - 4; 
+                            dir = dir - (int)SyncDirection.eSyncDisabled;
                         }
 
                         // The display names are passed in as FolderTypes names. A name that does

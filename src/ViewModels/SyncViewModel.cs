@@ -387,7 +387,7 @@ namespace RalleVan.ViewModels
                     MetroMessageBoxModel model = new MetroMessageBoxModel();
                     model.MessageBoxTitle = LanguageDictionary.Current.Translate<string>("205");
                     // DeviceOSInt 1 selects a different failure message than any other value.
-                    if (Device2.DeviceOSInt == 1)
+                    if (Device2.DeviceOSInt == (int)MyDeviceModel.OSTypes.AndroidOS)
                     {
                         model.MessageBoxMessage1 = LanguageDictionary.Current.Translate<string>("208");
                     }
