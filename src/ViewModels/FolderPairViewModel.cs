@@ -164,7 +164,6 @@ namespace RalleVan.ViewModels
                                 // applied afterwards.
                                 if (sTempFP == fpvm.SelectedPath)
                                 {
-                                    var serviceLocatorA = ServiceLocator.Default;
                                     TraceTool.TTrace.Error.Send("Duplicate Left Folder");
 
                                     RalleVan.Models.MetroMessageBoxModel msgMB = new RalleVan.Models.MetroMessageBoxModel();
@@ -290,7 +289,6 @@ namespace RalleVan.ViewModels
                                 String sTempFP = fpMod.RightFolder.FolderRoot + fpMod.RightFolder.FolderRemainder;
                                 if (sTempFP == sFolderToCheck)
                                 {
-                                    var serviceLocatorA = ServiceLocator.Default;
                                     TraceTool.TTrace.Error.Send("Duplicate Right Folder");
 
                                     RalleVan.Models.MetroMessageBoxModel msgMB = new RalleVan.Models.MetroMessageBoxModel();

@@ -263,7 +263,6 @@ namespace RalleVan.ViewModels
 
                 FolderPairModel.Directions currentDirection = FolderPairModel.Directions.Bidirectional;
                 // Deal with ui restraint
-                IServiceLocator serviceLocator = Catel.IoC.ServiceLocator.Default;
                 IMessageMediator messenger = GetService<IMessageMediator>();
                 messenger.SendMessage(true, "PicturesButton");
                 messenger.SendMessage(true, "VideoButton");

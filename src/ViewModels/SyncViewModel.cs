@@ -1382,9 +1382,6 @@ namespace RalleVan.ViewModels
 										syncGUID = (syncJob2.getGuid(syncLFolder));
 									}
 
-									String folder1 = leftFolder;
-									String folder2 = rightFolder;
-
 									// A stored entry matches when its Guid equals the UI pair's
 									// Guid. With the same folders, only the direction is updated
 									// if needed. With different folders, the entry is removed and
@@ -1394,7 +1391,7 @@ namespace RalleVan.ViewModels
 										// Match by Guid if it exists
 
 										entry.IsFound = true;
-										if ((folder1 == syncLFolder) && (folder2 == syncRFolder))
+										if ((leftFolder == syncLFolder) && (rightFolder == syncRFolder))
 										{
 											if (newDirection == (int)syncDirection)
 											{
@@ -1409,14 +1406,14 @@ namespace RalleVan.ViewModels
 										}
 										entryFound = true;
 										syncJob.RemoveFilesetEntry(syncLFolder); // Remove the old entry, we (presumably) will add the a new one one below
-										syncJob.AddFilesetEntry(folder1, folder2, (SyncDirection)newDirection);
-										syncJob.SetFilesetEntryDisplayNames(folder1, entry.LeftFolderRoot.FolderType.ToString(), entry.RightFolderRoot.FolderType.ToString());
+										syncJob.AddFilesetEntry(leftFolder, rightFolder, (SyncDirection)newDirection);
+										syncJob.SetFilesetEntryDisplayNames(leftFolder, entry.LeftFolderRoot.FolderType.ToString(), entry.RightFolderRoot.FolderType.ToString());
 										bChanged = true;
 
 
 										// The new Guid is copied into both SyncFolderPairs and the
 										// UI entry, so the next update still matches them.
-										syncGUID = syncJob2.getGuid(folder1);
+										syncGUID = syncJob2.getGuid(leftFolder);
 										for (int j = 0; j < SyncFolderPairs.Count; j++)
 										{
 											if (SyncFolderPairs[j].Guid == entry.Guid)
@@ -1732,7 +1729,6 @@ namespace RalleVan.ViewModels
 				{
 					isComplete = true;
 				}
-				var messageMediator = GetService<IMessageMediator>();
 			}
 		}
 
