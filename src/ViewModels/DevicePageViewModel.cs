@@ -263,9 +263,9 @@ namespace RalleVan.ViewModels
 
             // The count is read once, so devices that appear or go while the loop runs are handled
             // on a later tick.
-            uint myDevices = App.Singleton.Cm.GetNumberOfDiscoveredDevices();
+            uint deviceCount = App.Singleton.Cm.GetNumberOfDiscoveredDevices();
 
-            for (uint i = 0; i < myDevices; i++)
+            for (uint i = 0; i < deviceCount; i++)
             {
                 int deviceType = 0;   // unknown
                 int deviceOS = 0;     // unknown
@@ -447,9 +447,9 @@ namespace RalleVan.ViewModels
                 }
                 catch (Exception e)
                 {
-                    // i is always below myDevices inside the loop, so this branch is never taken
+                    // i is always below deviceCount inside the loop, so this branch is never taken
                     // and every failure is logged as a warning.
-                    if (i == myDevices)
+                    if (i == deviceCount)
                     {
                         TTrace.Debug.Send(string.Format("Expected exception getting discovered device #{0}: {1}", i, e.Message));
                     }

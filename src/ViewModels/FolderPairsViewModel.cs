@@ -334,16 +334,16 @@ namespace RalleVan.ViewModels
                         leftTranslatedName = GetRootFolder(leftTranslatedName, true);
                         rightTranslatedName = GetRootFolder(rightTranslatedName, false);
 
-                        string root = PathHelper.GetProperPath(leftName, true, true);
+                        string leftPath = PathHelper.GetProperPath(leftName, true, true);
 
                         // A stored path outside the computed root gets no root text. Everything
                         // after this then works from the stored name alone.
-                        if (!root.StartsWith(leftTranslatedName))
+                        if (!leftPath.StartsWith(leftTranslatedName))
                             leftTranslatedName = "";
 
-                        string translatedRoot = PathHelper.GetProperPath(rightName, false, true);
+                        string rightPath = PathHelper.GetProperPath(rightName, false, true);
 
-                        if (!translatedRoot.StartsWith(rightTranslatedName))
+                        if (!rightPath.StartsWith(rightTranslatedName))
                             rightTranslatedName = "";
 
                         // A value that matches no case keeps currentDirection from the previous

@@ -359,14 +359,14 @@
             }
             // Reached when no newer version was found or the check failed; shows the translated
             // "183"/"184" message.
-            var logout = new MetroMessageBoxModel {
+            var noUpdateMessage = new MetroMessageBoxModel {
                 MessageBoxTitle = LanguageDictionary.Current.Translate<string>("183"),
                 MessageBoxMessage1 = LanguageDictionary.Current.Translate<string>("184")
             };
-            var ddg = new MetroMessageBoxDialogViewModel(logout);
+            var noUpdateDialog = new MetroMessageBoxDialogViewModel(noUpdateMessage);
             var serviceLocator = ServiceLocator.Default;
             var uiVisualizerService = serviceLocator.ResolveType<IUIVisualizerService>();
-            uiVisualizerService.ShowDialog(ddg);
+            uiVisualizerService.ShowDialog(noUpdateDialog);
         }
 
         #endregion

@@ -192,14 +192,14 @@ namespace RalleVan.ViewModels
         {
             // ParentViewModel can be null or a different type when the view is hosted elsewhere,
             // so the cast uses "as".
-            DevicePageViewModel ThisDevice = ParentViewModel as DevicePageViewModel;
+            DevicePageViewModel devicePage = ParentViewModel as DevicePageViewModel;
            
             // With no matching parent, a click does nothing and raises no error.
-            if (ThisDevice != null)
+            if (devicePage != null)
             {
                 // Passes the model, not this view model, so the parent's command must expect a
                 // MyDeviceModel argument.
-                ThisDevice.Device2Selected.Execute(MyDevice);
+                devicePage.Device2Selected.Execute(MyDevice);
 
             }
         }

@@ -448,9 +448,9 @@ namespace RalleVan.ViewModels
                 // The sync job is keyed by the two device names joined without a separator.
                 // UpdateFromFolderPairs, OnStart and AlreadyExists build the same key, so all of
                 // them must stay identical.
-                string sOldName = Device1.DeviceName + Device2.DeviceName;
+                string syncName = Device1.DeviceName + Device2.DeviceName;
 
-                SyncJobObject storedSyncJob = App.Singleton.Ultrasynclib.GetSyncJob(sOldName);
+                SyncJobObject storedSyncJob = App.Singleton.Ultrasynclib.GetSyncJob(syncName);
                 if (storedSyncJob != null)
                 {
                     // we did our job when the conflict occured. 
@@ -795,8 +795,8 @@ namespace RalleVan.ViewModels
         private void processConflict(string name, string folderpath, ulong lsize, DateTime lTime, ulong rsize, DateTime rTime, XmlNode secondFileNode,
           uint conflictIndex, int syncDirection)
         {
-            string fileName = PathHelper.FromLongPath(folderpath); // LongFile path
-            string secondPath = fileName;
+            string filePath = PathHelper.FromLongPath(folderpath); // LongFile path
+            string secondPath = filePath;
 
             if (secondFileNode != null)
             {
@@ -808,7 +808,7 @@ namespace RalleVan.ViewModels
             ConflictFileModel conflictLeftFile = new ConflictFileModel();
 
             conflictLeftFile.FileName = name;
-            conflictLeftFile.FilePath = PathHelper.FromLongPath(fileName);
+            conflictLeftFile.FilePath = PathHelper.FromLongPath(filePath);
             conflictLeftFile.IsLocal = true;
             conflictLeftFile.FileSize = lsize;
             conflictLeftFile.DateInfo = lTime;
@@ -1246,8 +1246,8 @@ namespace RalleVan.ViewModels
 					}
 				}
 
-				DalviFen.ultrasyncConnection uql = App.Singleton.Ultrasynclib.GetConnection(ConnectionID);
-				if (uql == null)
+				DalviFen.ultrasyncConnection connection = App.Singleton.Ultrasynclib.GetConnection(ConnectionID);
+				if (connection == null)
 				{// means we lost the connection
           var pleaseWaitService6 = GetService<IPleaseWaitService>();
 					pleaseWaitService6.Hide();
@@ -1263,15 +1263,15 @@ namespace RalleVan.ViewModels
 					return true;
 				}
 
-				string sOldName = Device1.DeviceName + Device2.DeviceName;
+				string syncName = Device1.DeviceName + Device2.DeviceName;
 
 				// See if a sync job exists. IF so, update the folder list.
-				SyncJobObject syncJob = App.Singleton.Ultrasynclib.GetSyncJob(sOldName);
+				SyncJobObject syncJob = App.Singleton.Ultrasynclib.GetSyncJob(syncName);
 
 				bool bChanged = false;
 				if (syncJob == null)
 				{
-					syncJob = App.Singleton.Ultrasynclib.CreateSyncJob(sOldName);
+					syncJob = App.Singleton.Ultrasynclib.CreateSyncJob(syncName);
 					// New jobs for DeviceTypeInt 2 or 3 start with deletes skipped. The
 					// propagateDeletes check below can still clear that flag in the same call.
 					if ((Device2.DeviceTypeInt == 2) ||
@@ -1479,7 +1479,7 @@ namespace RalleVan.ViewModels
 							}
 							catch
 							{
-								TTrace.Warning.Send(String.Format("Could not remove folder {0}", sOldName));
+								TTrace.Warning.Send(String.Format("Could not remove folder {0}", syncName));
 							}
 						}
 						try
@@ -1488,7 +1488,7 @@ namespace RalleVan.ViewModels
 						}
 						catch
 						{
-							TTrace.Error.Send(String.Format("Could not write sync job {0}", sOldName));
+							TTrace.Error.Send(String.Format("Could not write sync job {0}", syncName));
 						}
 					}
 
@@ -1501,7 +1501,7 @@ namespace RalleVan.ViewModels
 					}
 					catch (Exception e)
 					{
-						TTrace.Error.Send(String.Format("Unexpected exception running sync job: {0}, {1}", sOldName, e.Message));
+						TTrace.Error.Send(String.Format("Unexpected exception running sync job: {0}, {1}", syncName, e.Message));
 					}
 				}
 				else
@@ -1552,8 +1552,8 @@ namespace RalleVan.ViewModels
 			}
 			try
 			{
-				DalviFen.ultrasyncConnection uql = App.Singleton.Ultrasynclib.GetConnection(ConnectionID);
-				if (uql != null)
+				DalviFen.ultrasyncConnection connection = App.Singleton.Ultrasynclib.GetConnection(ConnectionID);
+				if (connection != null)
 				{
 					stopWatch.Reset();
 					stopWatch.Start();
@@ -1565,10 +1565,10 @@ namespace RalleVan.ViewModels
 						{
 							// Resolutions must reach the library before PerformSync, or the stored
 							// conflicts would be handled by the job's default rule.
-							uql.ResolveConflict(pair.ConflictIndex, pair.ConflictResolution, true /* resolveCurrent */, false /*Always*/);
+							connection.ResolveConflict(pair.ConflictIndex, pair.ConflictResolution, true /* resolveCurrent */, false /*Always*/);
 						}
 
-						if (uql.PerformSync() == false)
+						if (connection.PerformSync() == false)
 						{
 							// "CheckForErrors" carries 1 for a failed sync and 0 for success. On
 							// failure the method returns without sending the status or
@@ -1581,9 +1581,9 @@ namespace RalleVan.ViewModels
 							messageMediator.SendMessage(0, "CheckForErrors");
 
 							// Now force the syncjob to clear the sync has Finished, and clear the "use the conflict always resolution
-							string sOldName = Device1.DeviceName + Device2.DeviceName;
+							string syncName = Device1.DeviceName + Device2.DeviceName;
 
-							SyncJobObject storedSyncJob = App.Singleton.Ultrasynclib.GetSyncJob(sOldName);
+							SyncJobObject storedSyncJob = App.Singleton.Ultrasynclib.GetSyncJob(syncName);
 							if (storedSyncJob != null)
 							{
 								// we did our job when the conflict occured. 
@@ -1598,10 +1598,10 @@ namespace RalleVan.ViewModels
 						messageMediator.SendMessage(1, "CheckForErrors");
 						return;
 					}
-					uql.SendStatusToRemote("Sync Complete");
+					connection.SendStatusToRemote("Sync Complete");
 
-					uql.Disconnect();
-					uql = null;
+					connection.Disconnect();
+					connection = null;
 				}
 				else
 				{
@@ -1743,11 +1743,11 @@ namespace RalleVan.ViewModels
 		/// </summary>
 		private int AlreadyExists(string leftfolder, string rightfolder, SyncDirection syncDirection, out string f1Old)
 		{
-			string sOldName = Device1.DeviceName + Device2.DeviceName;
+			string syncName = Device1.DeviceName + Device2.DeviceName;
 			f1Old = leftfolder;
 			try
 			{
-				SyncJobObject storedSyncJob = App.Singleton.Ultrasynclib.GetSyncJob(sOldName);
+				SyncJobObject storedSyncJob = App.Singleton.Ultrasynclib.GetSyncJob(syncName);
 				if (storedSyncJob != null)
 				{
 
@@ -1858,8 +1858,8 @@ namespace RalleVan.ViewModels
 					// Square images take this branch and stay at 50×50.
 					imgMaxWidth = imgMaxHeight * imgWidth / imgHeight;
 				}
-				using Image imsm1 = img.GetThumbnailImage(imgMaxWidth, imgMaxHeight, new Image.GetThumbnailImageAbort(ThumbnailCallback), IntPtr.Zero);
-				imsm1.Save(destination, System.Drawing.Imaging.ImageFormat.Png);
+				using Image thumbnail = img.GetThumbnailImage(imgMaxWidth, imgMaxHeight, new Image.GetThumbnailImageAbort(ThumbnailCallback), IntPtr.Zero);
+				thumbnail.Save(destination, System.Drawing.Imaging.ImageFormat.Png);
 			}
 			catch (Exception)
 			{
