@@ -253,11 +253,11 @@ namespace RalleVan.ViewModels
                                 ProcessNode(node2, i, ref bNoFiles);
                             }
                         }
-                        var pleaseWaitService0 = GetService<IPleaseWaitService>();
+                        var pleaseWaitService = GetService<IPleaseWaitService>();
                         // The wait indicator is hidden here before any conflict dialog opens.
                         // RunWorkerCompleted hides it again, which covers the paths that return
                         // early.
-                        pleaseWaitService0.Hide();
+                        pleaseWaitService.Hide();
                         // conflicts will be fully resolved... but need to get them to the back end.
                     }
                     // Process any conflicts
@@ -292,8 +292,8 @@ namespace RalleVan.ViewModels
                 else
                 {
 
-                    var pleaseWaitService2 = GetService<IPleaseWaitService>();
-                    pleaseWaitService2.Hide();
+                    var pleaseWaitService = GetService<IPleaseWaitService>();
+                    pleaseWaitService.Hide();
 
                     TTrace.Debug.Send(String.Format("SyncJob initialization Failed"));
                     DisplaySyncFailedToInitDialog();
@@ -315,8 +315,8 @@ namespace RalleVan.ViewModels
             };
             bwFileList.RunWorkerCompleted += (sender, args) =>
             {
-                var pleaseWaitService1 = GetService<IPleaseWaitService>();
-                pleaseWaitService1.Hide();
+                var pleaseWaitService = GetService<IPleaseWaitService>();
+                pleaseWaitService.Hide();
 
                 // A preview that threw is shown as one with errors, whose dialog also sends the
                 // completion message.
@@ -1175,9 +1175,9 @@ namespace RalleVan.ViewModels
 		/// <returns>True when Successful </returns>
 		public bool UpdateFromFolderPairs(ObservableCollection<FolderPairModel> folderPairs, int connectionID, bool propagateDeletes)
 		{
-			var pleaseWaitService1 = GetService<IPleaseWaitService>();
-			pleaseWaitService1.Show("");
-			pleaseWaitService1.UpdateStatus(LanguageDictionary.Current.Translate<string>("74"));
+			var pleaseWaitService = GetService<IPleaseWaitService>();
+			pleaseWaitService.Show("");
+			pleaseWaitService.UpdateStatus(LanguageDictionary.Current.Translate<string>("74"));
 
 
 			ConnectionID = connectionID;
@@ -1249,8 +1249,7 @@ namespace RalleVan.ViewModels
 				DalviFen.ultrasyncConnection connection = App.Singleton.Ultrasynclib.GetConnection(ConnectionID);
 				if (connection == null)
 				{// means we lost the connection
-          var pleaseWaitService6 = GetService<IPleaseWaitService>();
-					pleaseWaitService6.Hide();
+					pleaseWaitService.Hide();
 
 					MetroMessageBoxDialogViewModel vm3 = new MetroMessageBoxDialogViewModel(new MetroMessageBoxModel
 					{
@@ -1512,7 +1511,7 @@ namespace RalleVan.ViewModels
 			catch (Exception e)
 			{
 				TTrace.Error.Send(String.Format("Exception in UpdateFromFolderPairs: {0}", e.Message));
-				pleaseWaitService1.Hide();
+				pleaseWaitService.Hide();
 
 				MetroMessageBoxDialogViewModel vm = new MetroMessageBoxDialogViewModel(new MetroMessageBoxModel
 				{
