@@ -16,10 +16,10 @@ namespace RalleVan.Controls
         private String sizeInfo ;
         private String secondFileName ;
         private String filePath ;
-        private Boolean bDoProgress1 ;
-        private Boolean bShowOperation1 ;
-        private Boolean bShowSecondFilename1 ;
-        private Boolean bShowSize1 ;
+        private Boolean _bDoProgress ;
+        private Boolean _bShowOperation ;
+        private Boolean _bShowSecondFilename ;
+        private Boolean _bShowSize ;
         private Int32 currentProgress ;
         private bool isTransferring ;
         private bool transferRequested ;
@@ -61,23 +61,23 @@ namespace RalleVan.Controls
 
         public Boolean bDoProgress
         {
-            get { return bDoProgress1; }
-            set { bDoProgress1 = value; NotifyPropertyChanged(() => bDoProgress); }
+            get { return _bDoProgress; }
+            set { _bDoProgress = value; NotifyPropertyChanged(() => bDoProgress); }
         }
         public Boolean bShowOperation
         {
-            get { return bShowOperation1; }
-            set { bShowOperation1 = value; NotifyPropertyChanged(() => bShowOperation); }
+            get { return _bShowOperation; }
+            set { _bShowOperation = value; NotifyPropertyChanged(() => bShowOperation); }
         }
         public Boolean bShowSecondFilename
         {
-            get { return bShowSecondFilename1; }
-            set { bShowSecondFilename1 = value; NotifyPropertyChanged(() => bShowSecondFilename); }
+            get { return _bShowSecondFilename; }
+            set { _bShowSecondFilename = value; NotifyPropertyChanged(() => bShowSecondFilename); }
         }
         public Boolean bShowSize
         {
-            get { return bShowSize1; }
-            set { bShowSize1 = value; NotifyPropertyChanged(() => bShowSize); }
+            get { return _bShowSize; }
+            set { _bShowSize = value; NotifyPropertyChanged(() => bShowSize); }
         }
         public Int32 CurrentProgress
         {
