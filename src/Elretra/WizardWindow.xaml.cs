@@ -39,7 +39,7 @@ namespace RalleVan.Elretra
         private DevicePageViewModel vm1;
         private FolderPairsViewModel vm2;
         private SyncViewModel vm3;
-        private DElretraConnectionEvents_ProgressReportEventHandler cmProgessReportHandler;
+        private DElretraConnectionEvents_ProgressReportEventHandler cmProgressReportHandler;
         private ErrorsListModel _ErrorListModel = null;
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace RalleVan.Elretra
         private int _outGoingConnectionId = 0;
 
         private Thread _authenticateDialogThread = null;
-        private Thread _performSyncThread = null;
+        private Thread _checkForErrorsThread = null;
         private string _userName = null;
         private string _password = null;
 
@@ -81,7 +81,7 @@ namespace RalleVan.Elretra
         {
             InitializeComponent();
 
-            cmProgessReportHandler = new DElretraConnectionEvents_ProgressReportEventHandler(CMConnectProgress);
+            cmProgressReportHandler = new DElretraConnectionEvents_ProgressReportEventHandler(CMConnectProgress);
             _ErrorListModel = new ErrorsListModel();
             // The engine's own folder, which holds its config, previews and thumbnails.
             string configFile = App.Singleton.Ultrasynclib.GetConfigFilePath();
@@ -307,7 +307,7 @@ namespace RalleVan.Elretra
                 {
                     ComAwareEventInfo connectionManagerProgressReport = new ComAwareEventInfo(
                     typeof(DElretraConnectionEvents_Event), "ProgressReport");
-                    connectionManagerProgressReport.AddEventHandler(App.Singleton.Cm, cmProgessReportHandler);
+                    connectionManagerProgressReport.AddEventHandler(App.Singleton.Cm, cmProgressReportHandler);
                     App.Singleton.Cm.Listen(ConnectionType.TCPConnectionType,
                         Convert.ToString(App.Singleton.CmPort));
                     if (!App.Singleton.NoSSL)
@@ -348,9 +348,7 @@ namespace RalleVan.Elretra
 					vm.SelectedDevice2.DeviceName = App.Singleton.Username;
 					vm.SelectedDevice2.DeviceType = Localization.LanguageDictionary.Current.Translate<string>("98", "Text");  // "Desktop PC"
 					vm.SelectedDevice2.DeviceImage = new Uri("pack://application:,,,/Assets/StcGeneric.png"); 
-					String devName = App.Singleton.Username;
-					String guid = App.Singleton.STCsessionguid;
-					vm.SelectedDevice2.UltraSyncDevice = App.Singleton.Cm.CreateDiscoveredDevice(ConnectionType.IntelSTCConnectionType, devName, guid);
+					vm.SelectedDevice2.UltraSyncDevice = App.Singleton.Cm.CreateDiscoveredDevice(ConnectionType.IntelSTCConnectionType, App.Singleton.Username, App.Singleton.STCsessionguid);
 
 					vm.NextButtonEnabled = true;
 					PrepareFolderPairsPage();
@@ -976,14 +974,12 @@ namespace RalleVan.Elretra
             {
                 if (directionAttr != null)
                 {
-                    String tmp = directionAttr.Value;
-                    int other = int.Parse(tmp, System.Globalization.NumberStyles.AllowHexSpecifier);
+                    int direction = int.Parse(directionAttr.Value, System.Globalization.NumberStyles.AllowHexSpecifier);
                 }
 
                 if (remoteStatusAttr != null)
                 {
-                    String tmp = remoteStatusAttr.Value;	// status is a string
-                    int.TryParse(tmp, out iRemoteStatus);
+                    int.TryParse(remoteStatusAttr.Value, out iRemoteStatus);	// status is a string
                 }
 
                 if (localStatusAttr != null)
@@ -1081,7 +1077,7 @@ namespace RalleVan.Elretra
         
         void CheckForErrorsDoWork(int error)
         {
-            this.Dispatcher.Invoke((Action)(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 try
                 {
@@ -1109,7 +1105,7 @@ namespace RalleVan.Elretra
                 {
                     TTrace.Error.Send(String.Format("Exception with Error Dialog: {0}", ex.Message));
                 }
-            }));
+            });
 
         }
 
@@ -1117,9 +1113,9 @@ namespace RalleVan.Elretra
         {
             // The work runs on a separate STA thread, but everything it does is marshalled back to
             // the window's dispatcher.
-            _performSyncThread = new Thread(() => { CheckForErrorsDoWork(error); });
-            _performSyncThread.SetApartmentState(ApartmentState.STA);
-            _performSyncThread.Start();
+            _checkForErrorsThread = new Thread(() => { CheckForErrorsDoWork(error); });
+            _checkForErrorsThread.SetApartmentState(ApartmentState.STA);
+            _checkForErrorsThread.Start();
         }
 
         public void CMConnectProgress(int id, ConnectProgress progress)
@@ -1153,7 +1149,7 @@ namespace RalleVan.Elretra
                var pws = serviceLocator.ResolveType<IPleaseWaitService>();
                pws.Hide();
                if (Page1.Visibility == Visibility.Visible)
-                   Application.Current.Dispatcher.Invoke((Action)(() => { NextButton(vm1.NextButtonEnabled); }));
+                   Application.Current.Dispatcher.Invoke(() => { NextButton(vm1.NextButtonEnabled); });
                 connection2.Start();
                 connection2 = null;  // remove temp connection
 
@@ -1324,10 +1320,10 @@ namespace RalleVan.Elretra
             return uvr;
         }
 
-        void AuthenticaticateDialogDoWork()
+        void AuthenticateDialogDoWork()
         {
 
-            this.Dispatcher.Invoke((Action)(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 try
                 {
@@ -1362,7 +1358,7 @@ namespace RalleVan.Elretra
                 {
                     TTrace.Error.Send(string.Format("Exception with Authentication Dialog: {0}", ex.Message));
                 }
-            }));
+            });
         }
 
         //return true to continue, false to abort the connection
@@ -1394,12 +1390,12 @@ namespace RalleVan.Elretra
                 if (!_authenticateDialogDisplaying)
                 {
                     _authenticateDialogDisplaying = true;
-                    _authenticateDialogThread = new Thread(AuthenticaticateDialogDoWork);
+                    _authenticateDialogThread = new Thread(AuthenticateDialogDoWork);
                     _authenticateDialogThread.SetApartmentState(ApartmentState.STA);
                     _authenticateDialogThread.Start();
                     // Join blocks the library's callback thread until the user closes the dialog.
                     // The dialog itself runs on the UI thread through Dispatcher.Invoke in
-                    // AuthenticaticateDialogDoWork.
+                    // AuthenticateDialogDoWork.
                     _authenticateDialogThread.Join();
                     _authenticateDialogDisplaying = false;
 
@@ -1502,7 +1498,7 @@ namespace RalleVan.Elretra
             // save connection so we can cancel it later
             _outGoingConnectionId = id;
 
-            this.Dispatcher.Invoke((Action)(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 try
                 {
@@ -1512,7 +1508,7 @@ namespace RalleVan.Elretra
                 {
                     TTrace.Error.Send(string.Format("Exception with page2: {0}", ex.Message));
                 }
-            }));
+            });
 
             // Send a List command with DirectoriesOnly to get access to the folders
             // on a device
@@ -1664,7 +1660,7 @@ namespace RalleVan.Elretra
 					"*", ex.Message));
 			}
             // Init runs after the list attempt whether or not it succeeded.
-            this.Dispatcher.Invoke((Action)(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 try
                 {
@@ -1678,7 +1674,7 @@ namespace RalleVan.Elretra
                 {
                     TTrace.Error.Send(string.Format("Exception with page2: {0}", ex.Message));
                 }
-            }));
+            });
         }
 
         public CallbackReturn ProgressCallback(int connectionID,
@@ -1766,7 +1762,7 @@ namespace RalleVan.Elretra
                                 fiem.Error = PathHelper.ErrorToText(status);
                                 // Errors are added on the UI thread because the error list and
                                 // counters are bound to the view.
-                                this.Dispatcher.Invoke((Action)(() =>
+                                this.Dispatcher.Invoke(() =>
                                 {
                                     try
                                     {
@@ -1781,7 +1777,7 @@ namespace RalleVan.Elretra
                                     {
                                         TTrace.Error.Send(String.Format("Error adding error file: {0}", ex.Message));
                                     }
-                                }));
+                                });
                                 
                             }
                             else
